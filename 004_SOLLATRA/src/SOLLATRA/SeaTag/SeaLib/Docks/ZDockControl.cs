@@ -1,0 +1,15 @@
+namespace SOLLATRA.SeaTag.SeaLib.Docks
+{
+    public class ZDockControl : DockControl {
+        /// <summary>
+        /// The payload is prefixed with its length and a CR before sending. For example, a
+        /// 10-character command gets "ATDU10\r" in front.
+        /// </summary>
+        public override void CmdOut(string cmd)
+        {
+            cmd = "ATDU" + cmd.Length + "\r" + cmd;
+            base.CmdOut(cmd);
+        }
+    }
+
+}
