@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Net;
 using System.Xml.Linq;
@@ -8,7 +9,7 @@ namespace GardeVia.Core
 {
     public static class UpdateReader
     {
-        public static readonly Uri UpdateFileLocation = new Uri("http://gardevia.example/software/Application_Updates.xml");
+        public static readonly Uri UpdateFileLocation = new Uri(ConfigurationManager.AppSettings["UpdateFileLocation"] ?? "http://gardevia.example/software/Application_Updates.xml");
 
         public static Version GetLatestVersionFor(string application)
         {
@@ -49,7 +50,7 @@ namespace GardeVia.Core
         {
             using (var wc = new WebClient())
             {
-                return ApplicationUpdates.UpdatesRootType.Deserialize(wc.DownloadString("http://gardevia.example/software/Application_Updates.xml"))
+                return ApplicationUpdates.UpdatesRootType.Deserialize(wc.DownloadString(UpdateFileLocation.AbsoluteUri))
                                                  .Application
                                                  .FirstOrDefault(x => x.Name == applicationName);
             }
