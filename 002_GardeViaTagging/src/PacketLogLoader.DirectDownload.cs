@@ -112,6 +112,7 @@ namespace GardeVia.Tagging
                     {
                         Sensor01,
                         Sensor02,
+                        Sensor03,
                         Sensor04,
                         Sensor05,
                         Sensor06,

@@ -119,7 +119,7 @@ namespace GardeVia.Tagging
 
                     packet = _factory.Create(250);
 
-                    break;
+                    return packet;
                 // Error rows become type 251 and return at once, skipping the field copy and the
                 // checksum step.
                 case PacketNames.ERROR:

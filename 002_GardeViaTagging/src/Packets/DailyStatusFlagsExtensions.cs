@@ -73,7 +73,7 @@ namespace GardeVia.Tagging.Packets {
             }
             var result = strFlags.ToString();
             // Each appended label ends with '-', so the last one is trimmed:
-            // "[3]=aborted-crushed".
+            // "[3]=no noon-aborted".
             if (value != 0) {
                 result = result.Remove(result.Length - 1, 1);
             }

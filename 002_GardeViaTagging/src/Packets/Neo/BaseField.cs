@@ -1,5 +1,4 @@
 using GardeVia.Core;
-using GardeVia.Core.Extensions;
 using System;
 using System.Collections.Generic;
 using System.IO;

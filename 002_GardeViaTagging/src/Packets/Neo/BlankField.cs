@@ -1,5 +1,4 @@
 using System.IO;
-using GardeVia.Core.Extensions;
 
 namespace GardeVia.Tagging.Packets.Neo {
     [System.Diagnostics.DebuggerDisplay( "{TypeName}" )]

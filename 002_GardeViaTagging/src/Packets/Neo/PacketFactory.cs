@@ -198,9 +198,9 @@ namespace GardeVia.Tagging.Packets.Neo
                 throw new ArgumentException("parts");
             FactoryLogger.Trace("Creating packet from parts: [{0}]", string.Join("-",parts));
             PacketDescriptor pd = this.Scope.GetPacketByName(parts[0]);
-            if (pd == null)
-                pd = this.Scope.GetUnknownPacketDescriptor();
-            IPacket result = this.Create(pd.TypeId);
+            // An undefined name asks Create for id -1, which no packet has, so Create falls back to
+            // SDPT_UNKNOWN and marks it with 239.
+            IPacket result = this.Create(pd == null ? -1 : pd.TypeId);
 
             StandardPacket sPacket = new StandardPacket(result);
 

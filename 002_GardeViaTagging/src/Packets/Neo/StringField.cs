@@ -87,17 +87,11 @@ namespace GardeVia.Tagging.Packets.Neo
                     if (!CheckStream(data, 2))
                         return false;
                     data.Read(result, 0, 2);
-                    // The prefix is reversed for big-endian streams, so Packet.GetBytes passing
-                    // false keeps it in stream order.
-                    if (isBigEndianStream)
-                        Array.Reverse(result);
-
-                    UInt16 length = BitConverter.ToUInt16(result, 0);
+                    // The prefix is kept in stream order, so Packet.GetBytes passing false writes it
+                    // back as it was read.
+                    UInt16 length = isBigEndianStream ? (UInt16)((result[0] << 8) | result[1]) : (UInt16)((result[1] << 8) | result[0]);
 
                     //By protocol a Length Size of zero is valid.
-                    if (length == 0)
-                        return true;
-
                     if (!CheckStream(data, length))
                         return false;
 

@@ -1,0 +1,6 @@
+namespace GardeVia.Tagging.Packets
+{
+    public interface INumericField : IPacketField
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace GardeVia.Tagging.Packets
+{
+    public interface IPacketFactory
+    {
+        IPacket Create(int typeId);
+    }
+}
