@@ -66,7 +66,7 @@ namespace SOLLATRA.Communication
                         this.syncState = SyncState.header;
                         this.packet = new Packet();
                     }
-                    else
+                    else if (data != Packet.SYNC_CHAR_1) // a second 0xaa may start the sync
                     {
                         flush();
                         return (PacketStatus.PACKET_BAD_SYNC);

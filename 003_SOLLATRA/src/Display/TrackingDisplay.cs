@@ -131,8 +131,8 @@ namespace SOLLATRA.Display
         }
 
         /// <summary>
-        /// Returns true when applying scaleFactor keeps the matrix x scale inside the allowed band;
-        /// the unitLength read and the min/max unit length fields play no part in the test.
+        /// Returns true when applying scaleFactor keeps the scale, whatever the rotation, inside the
+        /// allowed band; the unitLength read and the min/max unit length fields play no part in the test.
         /// </summary>
         private bool checkZoom(float scaleFactor)
         {
@@ -141,11 +141,9 @@ namespace SOLLATRA.Display
             // untouched.
             TransformSpace ts = new TransformSpace(transform);
             ts.Zoom(scaleFactor);
-            // Zoom is accepted only if the x scale element of the trial matrix stays between 0.001
-            // and 1000, so the trial copy is tested before the live transform changes. With a
-            // rotation, Elements[0] is the scale times the cosine of the angle, so the accepted
-            // range also depends on the current rotation.
-            if (ts.matrix.Elements[0] > 0.001 && ts.matrix.Elements[0] < 1000.0)
+            // Zoom is accepted only if the scale of the trial matrix stays between 0.001 and 1000,
+            // so the trial copy is tested before the live transform changes.
+            if (ts.unitLength > 0.001 && ts.unitLength < 1000.0)
                 return true;
             return false;
         }
@@ -578,14 +576,13 @@ namespace SOLLATRA.Display
                 Angle currentRotateAngle = new Angle((double)(this.ClientSize.Width / 2), (double)(this.ClientSize.Height / 2),
                     e.X, e.Y);
 
-                double tempAngle;
-                // When the two angles have opposite signs the sum is used instead of the
-                // difference, which changes how a step that crosses the sign boundary of the angle
-                // is counted.
-                if (currentRotateAngle.rad * previousAngle.rad < 0)
-                    tempAngle = currentRotateAngle.rad + previousAngle.rad;
-                else
-                    tempAngle = currentRotateAngle.rad - previousAngle.rad;
+                // The step is the difference wrapped into (-pi, pi], so a step that crosses the
+                // horizontal line through the centre counts as well.
+                double tempAngle = currentRotateAngle.rad - previousAngle.rad;
+                if (tempAngle > System.Math.PI)
+                    tempAngle -= 2 * System.Math.PI;
+                else if (tempAngle <= -System.Math.PI)
+                    tempAngle += 2 * System.Math.PI;
                 rotateAngle.rad += tempAngle;
                 // The accumulated sweep is kept within plus or minus one full turn; for example
                 // 6.5 rad becomes about 0.22 rad.
