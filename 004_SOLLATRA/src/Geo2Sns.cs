@@ -47,8 +47,7 @@ Tags
 
 		public Geo2Sns(string[] str) {
 			format = geoFormat;
-			// Sets the type to SDPT_GEO2DAILY rather than SDPT_GEO2SNS.
-			type = (byte)Types.SDPT_GEO2DAILY;
+			type = (byte)Types.SDPT_GEO2SNS;
 			Byte.TryParse(str[1],out status);
 			DateTime.TryParse(str[2],out receptionTime);
 			double.TryParse(str[3],out temp);

@@ -6,7 +6,7 @@ using System.IO;
 
 using SOLLATRA.SeaTag.SeaLib.Docks;
 using SOLLATRA.SeaTag.SeaLib.AutoUpdate;
-using SOLLATRA.SeaTag.SeaLib.Tags.Log;
+using static SOLLATRA.SeaTag.SeaLib.Tags.Log;
 using SOLLATRA.SeaTag.SeaLib.Tags;
 
 namespace SeaDock
@@ -14,7 +14,7 @@ namespace SeaDock
     public partial class Main : System.Windows.Window
     {
         
-        private const string updateUrl = @"https://downloads.example/WebSite/Files4Download/seatag/SeaDockAutoUpdateLatest.xml";
+        private static readonly string updateUrl = System.Configuration.ConfigurationManager.AppSettings["AutoUpdateLocation"] ?? @"https://downloads.example/WebSite/Files4Download/seatag/SeaDockAutoUpdateLatest.xml";
         DispatcherTimer idleTimer = new DispatcherTimer();
         Protocol protocol = new Protocol();
         private delegate void UpdateTagStatus(object sender, opStateChangedEventArgs e);
@@ -47,7 +47,6 @@ namespace SeaDock
             // Argos radio list changes reach the mission settings through its thread-marshalling
             // handler.
             ArgosConfig.data.radiosChanged += new EventHandler( MissionSettings.updateArgosIDListSafe );
-            MyStatusBar.CancelButton.Click += new RoutedEventHandler( IOConnections.dockController.cancel );
             // The status bar and menu start from the controller's current state, because
             // opStateChanged only reports later changes.
             MyStatusBar.Update(IOConnections.dockController.opState);
@@ -85,6 +84,8 @@ namespace SeaDock
             IOConnections.dockController.ulProgressChanged += new EventHandler<opStateChangedEventArgs>( this.UpdateTitle );                  
             IOConnections.dockController.ulProgressChanged += new EventHandler<opStateChangedEventArgs>( MyStatusBar.UpdateSafe );            // Status bar shared event
             IOConnections.dockController.tagChanged += new EventHandler<tagChangedEventArgs>(dockController_tagChanged);
+            IOConnections.dockController.opStateChanged += mainMenu.UpdateButtons;
+            MyStatusBar.CancelButton.Click += new RoutedEventHandler( IOConnections.dockController.cancel );
         }
 
         /// <summary>
@@ -97,6 +98,12 @@ namespace SeaDock
             t.tag.HeartBeatChanged += new EventHandler(HeartDisplay.UpdateHeart);
             t.tag.BasicDataChanged += new EventHandler( tagData.UpdateSafe );
             t.tag.BasicSettingsChanged += new EventHandler( tagConfig.UpdateSafe );
+            // Every Mod model feeds the advanced settings tab and takes its edits.
+            if (t.tag is Mod)
+            {
+                AdvancedSettings.tagConfigChanged += new EventHandler(((Mod)t.tag).UpdateExperimentalOptions);
+                ((Mod)t.tag).ModConfigChanged += new EventHandler(AdvancedSettings.UpdateSafe);
+            }
             
             switch (t.tag._Model)
             {
@@ -218,13 +225,17 @@ namespace SeaDock
 
         public void DockChanged(object sender, EventArgs e)
         {
+            // The menu and the Cancel button follow only the current controller.
+            IOConnections.dockController.opStateChanged -= mainMenu.UpdateButtons;
+            MyStatusBar.CancelButton.Click -= new RoutedEventHandler( IOConnections.dockController.cancel );
             switch (IOConnections.dockController.dockType)
             {
                 case DockControl.DockTypes.ZDOCK:
                     // A new controller object replaces the old one, so every handler from
-                    // addDockEvents has to be attached again. Handlers on the old controller stay
-                    // attached to it.
+                    // addDockEvents has to be attached again. The other handlers on the old
+                    // controller stay attached to it.
                     IOConnections.dockController = new ZDockControl();
+                    IOConnections.dockController.dockType = DockControl.DockTypes.ZDOCK;
                     addDockEvents();
                     // The state is set only after addDockEvents, so the DetectTag change reaches
                     // the status bar, menu panels and TagStatusChangedSafe on the new controller.
@@ -286,8 +297,10 @@ namespace SeaDock
                         this.HeartDisplay.Visibility = Visibility.Visible;
                         break;
                 }
+                // The advanced settings tab goes with the mission settings tab.
+                this.AdvancedSettingsTab.Visibility = this.MissionSettingsTab.Visibility;
             }
-            else if (e.newState <= DockControl.OperationState.Absent)
+            else if (e.newState <= DockControl.OperationState.DetectTag)
             {// no tag is connected, hide mission settings tab
                 this.MissionSettingsTab.Visibility = Visibility.Collapsed;
                 this.HistogramTab.Visibility = Visibility.Collapsed;

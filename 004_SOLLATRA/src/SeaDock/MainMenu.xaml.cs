@@ -9,13 +9,10 @@ using System.IO;
 using System.Reflection;
 using SOLLATRA.SeaTag.SeaLib.Docks.UI;
 using SOLLATRA.SeaTag.SeaLib.Docks;
-using SOLLATRA.SeaTag.SeaLib.Docks.TagEvents;
 using SOLLATRA.SeaTag.SeaLib.Tags;
 using SeaDock.User_Interface.Windows;
 using SeaDock.User_Interface.Widgets;
 using SOLLATRA.SeaTag.SeaLib.AutoUpdate;
-using GardeVia.Tagging.UI.Serial;
-using Serialization;
 using System.Windows.Threading;
 
 namespace SeaDock
@@ -41,9 +38,6 @@ namespace SeaDock
             // SetPort only takes the first port it is given; later calls return early, so this
             // must run before any other assignment.
             DockPortConfig.SetPort(dserial);
-
-            //Event handober to update menu
-            IOConnections.dockController.opStateChanged += UpdateButtons;
         }
 
         public void Exit()

@@ -10,7 +10,6 @@ using System.IO.Ports;
 using SOLLATRA.Communication.Serial;
 using SOLLATRA.SeaTag.SeaLib.Docks;
 using SOLLATRA.SeaTag.SeaLib.Docks.UI;
-using SOLLATRA.SeaTag.SeaLib.Docks.TagEvents;
 
 namespace SeaDock
 {
@@ -117,7 +116,7 @@ namespace SeaDock
 
                 // The configured dock port is never probed, since it may already be open by this
                 // program; other ports that fail Port.Check are greyed out.
-                if ((device.simpleName != null) && (device.simpleName != ApplicationConfig.data.DockCommPort))
+                if ((device.simpleName != null) && (device.simpleName != DockConfig.data.DockCommPort))
                 {
                     if (!Port.Check(IOConnections.PortnameToID(device.simpleName)))
                         button.IsEnabled = false;
@@ -127,7 +126,7 @@ namespace SeaDock
             bool match = false;
             foreach (RadioButton button in Ports.Children)
             {
-                if (button.Content != null && button.Content.ToString() == ApplicationConfig.data.DockCommPort)
+                if (button.Content != null && button.Content.ToString() == DockConfig.data.DockCommPort)
                 {
                     button.IsChecked = true;
                     match = true;
@@ -147,7 +146,7 @@ namespace SeaDock
         private void PortSelection_click(object sender, RoutedEventArgs e)
         {
             RadioButton button = (RadioButton)sender;
-            var openResult = IOConnections.UpdatePort(port, button.Content.ToString());   //uses much simpler dockport
+            var openResult = IOConnections.UpdatePort(port, button.Content.ToString(), 0);   //uses much simpler dockport
 
             // unknown means the port change gave no new state, so the current state is kept.
             if (openResult != DockControl.OperationState.unknown) IOConnections.dockController.opState = openResult;

@@ -161,7 +161,7 @@ namespace SeaDock
                     // The configured dock port is never disabled here even though this program
                     // holds it open; other ports are disabled when Port.Check returns false, and a
                     // device entry with no simple name stays enabled.
-                    if (name.simpleName != null && name.simpleName != ApplicationConfig.data.DockCommPort && !Port.Check(IOConnections.PortnameToID(name.simpleName)))
+                    if (name.simpleName != null && name.simpleName != DockConfig.data.DockCommPort && !Port.Check(IOConnections.PortnameToID(name.simpleName)))
                         newButton1.IsEnabled = false;
                 }
                 catch
@@ -171,7 +171,7 @@ namespace SeaDock
                 }
             }
 
-            // Select current port based on ApplicationConfig data (no dock yet attached)
+            // Select current port based on DockConfig data (no dock yet attached)
             bool found = false;
             // Every item in Ports is a RadioButton because RefreshList only ever adds
             // RadioButtons; any other item type would make this cast throw.
@@ -179,7 +179,7 @@ namespace SeaDock
             {
                 try
                 {
-                    if (name.Content.ToString() == ApplicationConfig.data.DockCommPort)
+                    if (name.Content.ToString() == DockConfig.data.DockCommPort)
                     {
                         name.IsChecked = true;
                         found = true;
@@ -284,6 +284,7 @@ namespace SeaDock
                 // The port is given only when the window is created, so a port set later does not
                 // reach a window that is already open.
                 rawDisplay.AttachPort(port);
+                IOConnections.dockController.rawCommsDisplay = rawDisplay;
             }
             rawDisplay.Background = ColorDesignator;
             rawDisplay.Show();
@@ -295,6 +296,7 @@ namespace SeaDock
             // Dropped on close so the next click makes a new window, since a closed WPF window
             // cannot be shown again.
             rawDisplay = null;
+            IOConnections.dockController.rawCommsDisplay = null;
         }
 
 

@@ -93,7 +93,7 @@ namespace SeaDock.User_Interface.Widgets
                 try
                 {
                     int SignalStr = -9999;
-                    int.TryParse(data[i][SIG2], out SignalStr);
+                    if (!int.TryParse(data[i][SIG2], out SignalStr)) SignalStr = -9999;
                     int.TryParse(data[i][plat], out AID);
 
                     if (SignalStr != -9999)
@@ -107,16 +107,16 @@ namespace SeaDock.User_Interface.Widgets
 
                     switch (packet[0])
                     {
-                        case ((byte)PacketType.a3d_unknown):
+                        case ((byte)Packet.Types.unknown):
                             packets.Add(new Undefined(packet));
                             break;
 
-                        case ((byte)PacketType.modDaily):
+                        case ((byte)Packet.Types.SDPT_MODDAILY):
                             packets.Add(new ModDaily(packet));
 
                             try
                             {
-                                if (!packets[packets.Count - 1].CheckSumOK)
+                                if (packets[packets.Count - 1].CheckSumOK)
                                     this.SN = ((ModDaily)packets[packets.Count - 1]).SN;
                             }
 
@@ -124,55 +124,55 @@ namespace SeaDock.User_Interface.Widgets
 
                             break;
 
-                        case ((byte)PacketType.modSNS):
+                        case ((byte)Packet.Types.SDPT_MODSNS):
                             packets.Add(new ModSNS(packet));
                             break;
 
-                        case ((byte)PacketType.modSN2):
+                        case ((byte)Packet.Types.SDPT_MODSN2):
                             packets.Add(new ModSN2(packet));
                             break;
 
-                        case ((byte)PacketType.hstDepth):
+                        case ((byte)Packet.Types.SDPT_HST_DEPTH):
                             packets.Add(new Hst_Depth(packet));
                             break;
 
-                        case ((byte)PacketType.modEng):
+                        case ((byte)Packet.Types.SDPT_MODENG):
                             packets.Add(new ModEng(packet, SignalStr));
                             break;
 
-                        case ((byte)PacketType.argosDepthPosition):
+                        case ((byte)Packet.Types.SDPT_POSDPT):
                             packets.Add(new ArgosPosDepth(packet));
                             break;
 
-                        case ((byte)PacketType.accelGforceTS):
+                        case ((byte)Packet.Types.SDPT_HRA_GS):
                             packets.Add(new AccelGforceTS(packet));
                             break;
 
-                        case ((byte)PacketType.accel3AxisTS):
+                        case ((byte)Packet.Types.SDPT_HRA_TS):
                             packets.Add(new Accel3AxisTS(packet));
                             break;
 
-                        case ((byte)PacketType.accelMeanStdTS):
+                        case ((byte)Packet.Types.SDPT_HRA_3XMS):
                             packets.Add(new AccelMeanStdTS(packet));
                             break;
 
-                        case ((byte)PacketType.modEng3):
+                        case ((byte)Packet.Types.SDPT_MODEN3):
                             packets.Add(new ModEn3(packet, SignalStr));
                             break;
 
-                        case ((byte)PacketType.geo2Daily):
+                        case ((byte)Packet.Types.SDPT_GEO2DAILY):
                             packets.Add(new Geo2Daily(packet));
                             break;
 
-                        case ((byte)PacketType.geo2Engin):
+                        case ((byte)Packet.Types.SDPT_GEO2ENG):
                             packets.Add(new Geo2Eng(packet, SignalStr));
                             break;
 
-                        case ((byte)PacketType.geo2SNS):
+                        case ((byte)Packet.Types.SDPT_GEO2SNS):
                             packets.Add(new Geo2Sns(packet));
                             break;
 
-                        case ((byte)PacketType.mod_Mag):
+                        case ((byte)Packet.Types.SDPT_POSMAG):
                             packets.Add(new PosMag(packet));
                             break;
 
@@ -321,7 +321,7 @@ namespace SeaDock.User_Interface.Widgets
 
             for (int i = 0; i < packets.Count; i++)
             {
-                if (packets[i].type == ((int)PacketType.modEng))
+                if (packets[i].type == ((int)Packet.Types.SDPT_MODENG))
                 {
                     if (packetsPerTag.Count == 0)
                     {
@@ -337,7 +337,7 @@ namespace SeaDock.User_Interface.Widgets
                         {
                             // Only groups whose first packet has the same type are compared, which
                             // keeps the casts below valid.
-                            if (packetsPerTag[k][0].type == ((int)PacketType.modEng))
+                            if (packetsPerTag[k][0].type == ((int)Packet.Types.SDPT_MODENG))
                             {
                                 if (((ModEng)packetsPerTag[k][0]).sn == ((ModEng)packets[i]).sn)
                                 {
@@ -362,7 +362,7 @@ namespace SeaDock.User_Interface.Widgets
                     }
                 }
 
-                else if (packets[i].type == ((int)PacketType.modEng3))
+                else if (packets[i].type == ((int)Packet.Types.SDPT_MODEN3))
                 {
                     if (packetsPerTag.Count == 0)
                     {
@@ -376,7 +376,7 @@ namespace SeaDock.User_Interface.Widgets
 
                         for (int k = 0; k < packetsPerTag.Count; k++)
                         {
-                            if (packetsPerTag[k][0].type == ((int)PacketType.modEng3))
+                            if (packetsPerTag[k][0].type == ((int)Packet.Types.SDPT_MODEN3))
                             {
                                 if (((ModEn3)packetsPerTag[k][0]).sn == ((ModEn3)packets[i]).sn)
                                 {
@@ -399,7 +399,7 @@ namespace SeaDock.User_Interface.Widgets
                     }
                 }
 
-                else if (packets[i].type == ((int)PacketType.geo2Engin))
+                else if (packets[i].type == ((int)Packet.Types.SDPT_GEO2ENG))
                 {
                     if (packetsPerTag.Count == 0)
                     {
@@ -413,7 +413,7 @@ namespace SeaDock.User_Interface.Widgets
 
                         for (int k = 0; k < packetsPerTag.Count; k++)
                         {
-                            if (packetsPerTag[k][0].type == ((int)PacketType.geo2Engin))
+                            if (packetsPerTag[k][0].type == ((int)Packet.Types.SDPT_GEO2ENG))
                             {
                                 if (((Geo2Eng)packetsPerTag[k][0]).serialNumber == ((Geo2Eng)packets[i]).serialNumber)
                                 {
@@ -441,7 +441,7 @@ namespace SeaDock.User_Interface.Widgets
             // statistics.
             for (int i = 0; i < packetsPerTag.Count; i++)
             {
-                if (packetsPerTag[i][0].type == ((int)PacketType.modEng))
+                if (packetsPerTag[i][0].type == ((int)Packet.Types.SDPT_MODENG))
                 {
                     if (packetsPerTag[i].Count == 1 || ((ModEng)packetsPerTag[i][0]).sn == 0)
                     {
@@ -452,7 +452,7 @@ namespace SeaDock.User_Interface.Widgets
                     }
                 }
 
-                else if (packetsPerTag[i][0].type == ((int)PacketType.modEng3))
+                else if (packetsPerTag[i][0].type == ((int)Packet.Types.SDPT_MODEN3))
                 {
                     if (packetsPerTag[i].Count == 1 || ((ModEn3)packetsPerTag[i][0]).sn == 0)
                     {
@@ -461,7 +461,7 @@ namespace SeaDock.User_Interface.Widgets
                     }
                 }
 
-                else if (packetsPerTag[i][0].type == ((int)PacketType.geo2Engin))
+                else if (packetsPerTag[i][0].type == ((int)Packet.Types.SDPT_GEO2ENG))
                 {
                     if (packetsPerTag[i].Count == 1 || ((Geo2Eng)packetsPerTag[i][0]).serialNumber == 0)
                     {
@@ -489,19 +489,19 @@ namespace SeaDock.User_Interface.Widgets
                 highArgosDeviceTxSN_temp = 0;
 
                 statistic = new ModEngStatistics();
-                if (packets[i][0].type == ((int)PacketType.modEng))
+                if (packets[i][0].type == ((int)Packet.Types.SDPT_MODENG))
                 {
                     statistic.tagType = "MOD";
                     statistic.tagSN = ((ModEng)packets[i][0]).sn;
                 }
 
-                else if (packets[i][0].type == ((int)PacketType.modEng3))
+                else if (packets[i][0].type == ((int)Packet.Types.SDPT_MODEN3))
                 {
                     statistic.tagType = "MOD";
                     statistic.tagSN = ((ModEn3)packets[i][0]).sn;
                 }
 
-                else if (packets[i][0].type == ((int)PacketType.geo2Engin))
+                else if (packets[i][0].type == ((int)Packet.Types.SDPT_GEO2ENG))
                 {
                     statistic.tagType = "GEO2";
                     statistic.tagSN = ((Geo2Eng)packets[i][0]).serialNumber;
@@ -516,7 +516,7 @@ namespace SeaDock.User_Interface.Widgets
 
                 for (int j = 0; j < packets[i].Count; j++)
                 {
-                    if (packets[i][j].type == ((int)PacketType.modEng))
+                    if (packets[i][j].type == ((int)Packet.Types.SDPT_MODENG))
                     {
                         if (lowArgosDeviceTxSN_temp == 0 && highArgosDeviceTxSN_temp == 0 && packets[i][j].CheckSumOK)
                         {
@@ -538,7 +538,7 @@ namespace SeaDock.User_Interface.Widgets
                             statistic.goodPackets += 1;
                     }
 
-                    else if (packets[i][j].type == ((int)PacketType.modEng3))
+                    else if (packets[i][j].type == ((int)Packet.Types.SDPT_MODEN3))
                     {
                         if (lowArgosDeviceTxSN_temp == 0 && highArgosDeviceTxSN_temp == 0 && packets[i][j].CheckSumOK)
                         {
@@ -559,7 +559,7 @@ namespace SeaDock.User_Interface.Widgets
                             statistic.goodPackets += 1;
                     }
 
-                    else if (packets[i][j].type == ((int)PacketType.geo2Engin))
+                    else if (packets[i][j].type == ((int)Packet.Types.SDPT_GEO2ENG))
                     {
                         if (lowArgosDeviceTxSN_temp == 0 && highArgosDeviceTxSN_temp == 0 && packets[i][j].CheckSumOK)
                         {

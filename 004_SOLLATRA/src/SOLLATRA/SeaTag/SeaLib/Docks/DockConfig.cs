@@ -39,7 +39,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
 	
 	[Serializable]
 	[XmlRoot("SeaTag_Dock_Settings")]
-	static class DockConfig
+	public static class DockConfig
 	{
 		public static DockConfigData data;
 

@@ -303,7 +303,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
 
         public ProtocolCmd LastCmdReceived;
 
-        public RawCommsDisplay rawCommsDisplay;
+        public Formatter rawCommsDisplay;
 
         /// <summary>
         /// Port and protocol are shared from IOConnections, so the dock must be set up there before
@@ -1013,6 +1013,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
             {
                 opState = OperationState.DetectTag;
                 MessageBox.Show("Failed to find a tag.");
+                src.Close();
+                return;
             }
 
             //Read all data file into memory
@@ -1108,9 +1110,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
         public void doUploadDockFirmware()
         {
             MessageBox.Show("Please remove the tag from the dock before continuing. Failure to do so can cause your tag to turn into a dock.");
-            System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
-            dialog.Title = "Select firmware file";
-            dialog.ShowDialog();
+            // The dock's boot loader takes the same .s19 upload as the tag's (file dialog, then
+            // doUploadFirmware), which is why a tag left on the dock would take it too.
+            doUploadTagFirmware();
         }
 
         private void uploadFirmwareWorkerProgressChanged(Object sender, ProgressChangedEventArgs e)
@@ -1307,14 +1309,14 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
             return retVal;
         }
 
-        public bool CmdOut_handshake(Tag tag, string cmd, int retryCnt, int timeout)
+        public bool CmdOut_handshake(Tag tag, string cmd, int retries, int maxReadDelay)
         {
             bool retVal = false;
 
             // During firmware upload the tag replies with ACK or NAK, but only the OK event is
             // reset here, so an ACK signalled earlier can end the wait at once.
             cmdReceptionEvents[Protocol.Command.OK.ToString()].Reset();
-            while ((retVal == false) && (retryCnt > 0))
+            while ((retVal == false) && (retries > 0))
             {
                 lock (port)
                 {
@@ -1329,25 +1331,25 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                 }
                 if (this.opState == OperationState.UploadTagFirmware || this.opState == OperationState.UploadFirmwareInProcess)
                 {
-                    if (WaitCmd(Protocol.Command.ACK, timeout))
+                    if (WaitCmd(Protocol.Command.ACK, maxReadDelay))
                     {
                         retVal = true;
                     }
                     else
                     {
-                        retryCnt--;
+                        retries--;
                     }
                 }
                 else
                 {
                     //everything else only expects a single top level response
-                    if (WaitCmd(Protocol.Command.OK, timeout))
+                    if (WaitCmd(Protocol.Command.OK, maxReadDelay))
                     {
                         retVal = true;
                     }
                     else
                     {
-                        retryCnt--;
+                        retries--;
                     }
                 }
             }

@@ -130,7 +130,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
         }
         public bool ParseSerialNet(byte[] buf, Action<ProtocolCmd> commandHandler)
         {
-            return(false);
+            return parser.ParseSerialNet(MyID, buf, commandHandler);
         }
 
         public string cmd_RB(string address)
@@ -295,7 +295,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                 {
                     string cmdStr = Encoding.ASCII.GetString(cmdBuf, 0, cmdEnd);
 
-                        if ((!commError) && (commandHandler != null))
+                        // An error earlier in the buffer does not drop this complete frame.
+                        if (commandHandler != null)
                         {
                             string[] args = cmdStr.Split(FieldDelimiters);
 
@@ -321,6 +322,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
         public bool Parse(string addr, byte[] buf, Action<ProtocolCmd> commandHandler)
         {
             bool commError = false;
+            bool frameError = false;  // only the frame it is set for is dropped
 
             foreach (byte b in buf)
             {
@@ -328,6 +330,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                 {
                     if (state != State.UNSYNC) commError = true;  //never detected eol of preceding command
                     Reset();
+                    frameError = false;
                     state++; // state = State.CMD;
                     cmdBuf[bi] = b;
                     bi++;
@@ -374,17 +377,19 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                             {
                                 if (Checksum.crc16(cmdBuf, (uint)cmdEnd) != UInt16.Parse(Encoding.ASCII.GetString(cksumBuf, 0, cki)))
                                 {
-                                    commError = true;
+                                    frameError = true;
                                 }
                             }
                             catch (FormatException)
                             {
-                                commError = true;
+                                frameError = true;
                             }
                         }
 
-
-                        if ((!commError) && (commandHandler != null))
+                        // Reset before the handler runs: it may block (waiting for the next
+                        // reply), which another receive thread must then be able to parse.
+                        Reset();
+                        if ((!frameError) && (commandHandler != null))
         {
                             string[] args = cmdStr.Split(FieldDelimiters);
 
@@ -392,7 +397,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                             // so the frame is flagged rather than handed on.
                             if (args.Length < 4)
                             {
-                                commError = true;
+                                frameError = true;
                             }
                             else
                             {
@@ -412,17 +417,46 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                                 if ((args[0] == addr) || (args[0] == Protocol.ADR_BROADCAST)) commandHandler(pCmd);
                             }
                         }
-
-                        Reset();
+                        commError |= frameError;
                 }
             }
             return commError;
  
         }
 
+        private string netHead = "";
+        private int netLeft = 0;
+
+        /// <summary>
+        /// Zigbee dock (ZDOCK): data units are framed the same way as the commands sent to it
+        /// (ZDockControl.CmdOut, DockControl.CmdOut): "ATDU", the payload length in decimal, a CR,
+        /// then the payload. The payloads are joined and handed to Parse, so a '$' frame may span
+        /// several units. Bytes outside a unit are dropped.
+        /// </summary>
         public bool ParseSerialNet(string addr, byte[] buf, Action<ProtocolCmd> commandHandler)
         {
-            return (false);
+            System.Collections.Generic.List<byte> payload = new System.Collections.Generic.List<byte>();
+            foreach (byte b in buf)
+            {
+                if (netLeft > 0)
+                {
+                    payload.Add(b);
+                    netLeft--;
+                }
+                else if ((b == (byte)Protocol.EOL[0]) && (netHead.Length > 4))
+                {
+                    netLeft = Int32.Parse(netHead.Substring(4));
+                    netHead = "";
+                }
+                else
+                {
+                    netHead += (char)b;
+                    // Keep only a started "ATDU<digits>" header.
+                    if (!(netHead.Length <= 4 ? "ATDU".StartsWith(netHead) : (netHead.StartsWith("ATDU") && Char.IsDigit((char)b) && netHead.Length < 10)))
+                        netHead = (b == (byte)'A') ? "A" : "";
+                }
+            }
+            return Parse(addr, payload.ToArray(), commandHandler);
         }
     }
 

@@ -7,7 +7,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
         /// </summary>
         public override void CmdOut(string cmd)
         {
-            cmd = "ATDU" + cmd.Length + "\r" + cmd;
+            // base.CmdOut adds the prefix itself once dockType is ZDOCK; it is added only once.
+            if (dockType != DockTypes.ZDOCK)
+                cmd = "ATDU" + cmd.Length + "\r" + cmd;
             base.CmdOut(cmd);
         }
     }

@@ -32,10 +32,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Positioning
 			double Longitude = 0.0;
 			// Day of year as an angle over a tropical year of 365.242 days; day 1 gives about
 			// 0.0172 rad.
-			double T1 = (2 * Math.PI * noonDate.DayOfYear) / 365.242;
+			double T1 = (2 * System.Math.PI * noonDate.DayOfYear) / 365.242;
 			// Equation of time in minutes, added to the observed noon before it is compared with
 			// 12:00.
-			double E_T = -7.655 * Math.Sin(T1) + 9.873 * Math.Sin((2 * T1) + 3.588);
+			double E_T = -7.655 * System.Math.Sin(T1) + 9.873 * System.Math.Sin((2 * T1) + 3.588);
 
 			// Observed noon in minutes after UTC midnight; 12:30:30 gives 750.5.
 			Longitude = (60.0 * noonDate.Hour) + noonDate.Minute + ((double)noonDate.Second / 60.0);
@@ -157,10 +157,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Positioning
 					{
 						double lonNoon = noonToLongitude(gpsTime);
 
-						string summary = "Noon time(UTC): " + gpsTime.ToString() + "\nDay length: " + dayLength.ToString() + "h\n" +
+						output = "Noon time(UTC): " + gpsTime.ToString() + "\nDay length: " + dayLength.ToString() + "h\n" +
 								"Average Temperature: " + (tempSum / 1000).ToString("F3") + "°c\n" +
-								"Average Capacitor Voltage: " + (maxTemp / 1000).ToString("F3") + "V\n" +
-								"Average solar panel voltage (mV)" + (latMin / 1000).ToString("F3") + "V\n" +
+								"Average Capacitor Voltage: " + (maxTemp / 1000.0).ToString("F3") + "V\n" +
+								"Average solar panel voltage (mV)" + (latMin / 1000.0).ToString("F3") + "V\n" +
 								"Average Magnetic field amplitude: " + magStr.ToString() + "nT\n";
 					}
 				}

@@ -37,11 +37,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Positioning
 			lonB = degTorad(lonB);
 			// Spherical law of cosines on radians; (0,0) to (0,90) gives acos(0) = π/2, times
 			// 6378, about 10019 km.
-			return Math.Acos(Math.Cos(latA) * Math.Cos(lonA) *
-							 Math.Cos(latB) * Math.Cos(lonB) +
-							 Math.Cos(latA) * Math.Sin(lonA) *
-							 Math.Cos(latB) * Math.Sin(lonB) +
-							 Math.Sin(latA) * Math.Sin(latB)) * EARTH_RADIUS;
+			return System.Math.Acos(System.Math.Cos(latA) * System.Math.Cos(lonA) *
+							 System.Math.Cos(latB) * System.Math.Cos(lonB) +
+							 System.Math.Cos(latA) * System.Math.Sin(lonA) *
+							 System.Math.Cos(latB) * System.Math.Sin(lonB) +
+							 System.Math.Sin(latA) * System.Math.Sin(latB)) * EARTH_RADIUS;
 		}
 
 		/**
@@ -54,7 +54,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Positioning
 		public static double degTorad(double angle)
 		{
 			// 180 degrees gives π.
-			return (angle * Math.PI) / 180;
+			return (angle * System.Math.PI) / 180;
 		}
 	}
 }

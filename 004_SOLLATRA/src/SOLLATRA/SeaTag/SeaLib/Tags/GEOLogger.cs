@@ -1,7 +1,6 @@
-using SOLLATRA.SeaTag.SeaLib.Data;
 using SOLLATRA.SeaTag.SeaLib.Docks;
 using SOLLATRA.SeaTag.SeaLib.Tags.UI;
-using SOLLATRA.SeaTag.SeaLib.Docks.Protocol;
+using static SOLLATRA.SeaTag.SeaLib.Docks.Protocol;
 using System;
 using System.IO;
 using System.Windows;
@@ -10,7 +9,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Linq;
-using SOLLATRA.SeaTag.SeaLib.Settings;
 
 namespace SOLLATRA.SeaTag.SeaLib.Tags
 {
@@ -227,7 +225,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         }
 
         // Set user config data
-        public void UpdateBasicConfig(object sender, EventArgs e)
+        public override void UpdateBasicConfig(object sender, EventArgs e)
         {
             int hours, mins, secs;
             BasicTagConfig bt = (BasicTagConfig)sender;

@@ -50,12 +50,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         }
 
         /// <summary>
-        /// Tags the object as SDPT_GEO2DAILY even though it holds GEO2ENG fields, and the
-        /// SignalStrength column is never read.
+        /// The SignalStrength column is never read.
         /// </summary>
         public Geo2Eng(string[] str) {
             format = geoFormat;
-            type = (byte)Types.SDPT_GEO2DAILY;
+            type = (byte)Types.SDPT_GEO2ENG;
 
 			Byte.TryParse(str[1],out status);
             Int32.TryParse(str[2], out serialNumber);

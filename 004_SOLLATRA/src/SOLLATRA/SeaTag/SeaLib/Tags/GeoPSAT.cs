@@ -1,5 +1,5 @@
 using SOLLATRA.SeaTag.SeaLib.Docks;
-using SOLLATRA.SeaTag.SeaLib.Docks.Protocol;
+using static SOLLATRA.SeaTag.SeaLib.Docks.Protocol;
 using System;
 using System.Windows;
 namespace SOLLATRA.SeaTag.SeaLib.Tags
@@ -70,7 +70,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             bool valid = true;
             // PC time in seconds since Packet.start, taken before parsing. It is the reference for
             // ClockOffset further down.
-            double unixTime = (DateTime.Now.ToUniversalTime() - SOLLATRA.SeaTag.SeaLib.Docks.Protocol.Packet.start).TotalSeconds;
+            double unixTime = (DateTime.Now.ToUniversalTime() - Packet.start).TotalSeconds;
             Model = data[0];
             valid &= double.TryParse(data[1], out this.basicConfig.HWRev);
             valid &= Int32.TryParse(data[2], out this.basicConfig.SWRev);
@@ -111,7 +111,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             if (this.tagConfig.MissionEnd <= 1000)
             {
                 this.tagConfig.MissionEnd = this.userConfig.MissionEnd = 
-                    (long)(DateTime.Now.AddDays(7.0).ToUniversalTime() - SOLLATRA.SeaTag.SeaLib.Docks.Protocol.Packet.start).TotalSeconds;
+                    (long)(DateTime.Now.AddDays(7.0).ToUniversalTime() - Packet.start).TotalSeconds;
             }
 
             // Turns the raw TxMode byte into the structured TXMode used by the checks and the log.
@@ -155,7 +155,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             }
             // Sets the tag clock to the current PC UTC time, truncated to whole seconds. This must
             // happen before MST and RT, because those are interpreted against the tag clock.
-            if (!dock.CmdOut_handshake(this, dock.protocol.cmd_Set(ID.ToString(), DataField.CLOCK, ((int)(System.DateTime.Now.ToUniversalTime() - SOLLATRA.SeaTag.SeaLib.Docks.Protocol.Packet.start).TotalSeconds).ToString()), 3, 3000))
+            if (!dock.CmdOut_handshake(this, dock.protocol.cmd_Set(ID.ToString(), DataField.CLOCK, ((int)(System.DateTime.Now.ToUniversalTime() - Packet.start).TotalSeconds).ToString()), 3, 3000))
             {
                 validConfigFlag = false;
                 return; //Command failed
@@ -165,7 +165,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             if (userConfig.MissionType == MissionTypes.RealTimeTracking)
             {
                 this.tagConfig.MissionStart = this.userConfig.MissionStart
-                    = (long)(System.DateTime.Now.ToUniversalTime() - SOLLATRA.SeaTag.SeaLib.Docks.Protocol.Packet.start).TotalSeconds;
+                    = (long)(System.DateTime.Now.ToUniversalTime() - Packet.start).TotalSeconds;
             }
             if (!dock.CmdOut_handshake(this, dock.protocol.cmd_Set(ID.ToString(), DataField.MST, userConfig.MissionStart.ToString()), 3, 3000))
             {
@@ -236,10 +236,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         public bool checkConfigPSATwithRT()
         {
             //Sanity checks
-            DateTime start = SOLLATRA.SeaTag.SeaLib.Docks.Protocol.Packet.start.AddSeconds(userConfig.MissionStart);
+            DateTime start = Packet.start.AddSeconds(userConfig.MissionStart);
             // Mission times are seconds since Packet.start, turned into DateTime here for
             // comparison.
-            DateTime end = SOLLATRA.SeaTag.SeaLib.Docks.Protocol.Packet.start.AddSeconds(userConfig.MissionEnd);
+            DateTime end = Packet.start.AddSeconds(userConfig.MissionEnd);
             // Negative if the start is after the end. That case is caught separately below.
             TimeSpan fromShelfToRelease = new TimeSpan(end.Ticks - start.Ticks);
             // Measured from the current local time, while end is built from the Packet.start
@@ -492,7 +492,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         /// Background worker that erases the tag. Success is judged by reading LOGSIZE back
         /// afterwards, not by the erase acknowledgement.
         /// </summary>
-        public virtual void doEraseW(object sender, System.ComponentModel.DoWorkEventArgs e)
+        public override void doEraseW(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
             DockControl dock = IOConnections.dockController;
             int remaining = -1;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 using SOLLATRA.SeaTag.SeaLib;
-using SOLLATRA.SeaTag.SeaLib.Docks.Protocol;
+using static SOLLATRA.SeaTag.SeaLib.Docks.Protocol;
 
 namespace SOLLATRA.SeaTag.SeaLib.Tags
 {

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using NLog;
 using SOLLATRA.SeaTag.SeaLib.Tags.UI;
 using SOLLATRA.SeaTag.SeaLib.Docks;
-using SOLLATRA.SeaTag.SeaLib.Docks.StatusMessage;
 using System.Reflection;
 using SeaDock.Config_Files;
 using DataField = SOLLATRA.SeaTag.SeaLib.Docks.Protocol.DataField;
@@ -229,8 +228,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 new ModEn3()
             };
             
-            // The two configs are separate objects here. They stay separate only until
-            // doReadConfig replaces userConfig with a reference to tagConfig.
+            // The two configs are separate objects; doReadConfig gives userConfig a copy of what
+            // was read.
             tagConfig = new ModConfig();
             userConfig = new ModConfig();
 
@@ -262,8 +261,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 
 
         /// <summary>
-        /// Plain field bag with no copy method. Assigning one ModConfig to another shares the same
-        /// object, and the UI writes into the shared fields.
+        /// Plain field bag. Assigning one ModConfig to another shares the same object; Copy makes a
+        /// separate one.
         /// </summary>
         public class ModConfig //Note: contains all config data, which may or not be changed all at once depending on protocol support
         {
@@ -346,6 +345,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             {
                 return !(a == b);
             }
+
+            public ModConfig Copy() { return (ModConfig)MemberwiseClone(); }
         }
         //CONFIG STATES
         public ModConfig userConfig;  //user selected options
@@ -425,14 +426,14 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 // here. The end time then becomes DateTime.MinValue.
                 try
                 {
-                    uint seconds = uint.Parse(m.MissionEndSeconds.Text);
+                    uint seconds = uint.Parse(m.Text_seconds.Text);
                     if (seconds >= 60)
                         throw new InvalidOperationException();
-                    uint minutes = uint.Parse(m.MissionEndMinutes.Text);
+                    uint minutes = uint.Parse(m.Text_minutes.Text);
                     if (minutes >= 60)
                         throw new InvalidOperationException();
 
-                    uint hours = uint.Parse(m.MissionEndHours.Text);
+                    uint hours = uint.Parse(m.Text_hours.Text);
                     if (hours >= 24)
                         throw new InvalidOperationException();
 
@@ -527,14 +528,14 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             // DateTime.MinValue.
             try
             {
-                uint seconds = uint.Parse(u.MissionEndSeconds.Text);
+                uint seconds = uint.Parse(u.Text_seconds.Text);
                 if (seconds >= 60)
                     throw new InvalidOperationException();
-                uint minutes = uint.Parse(u.MissionEndMinutes.Text);
+                uint minutes = uint.Parse(u.Text_minutes.Text);
                 if (minutes >= 60)
                     throw new InvalidOperationException();
 
-                uint hours = uint.Parse(u.MissionEndHours.Text);
+                uint hours = uint.Parse(u.Text_hours.Text);
                 if (hours >= 24)
                     throw new InvalidOperationException();
 
@@ -1121,13 +1122,14 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 
 
         /// <summary>
-        /// After the base read, userConfig refers to the same object as tagConfig, so UI edits go
-        /// straight into that shared object.
+        /// After a read that does not verify a write, userConfig is a copy of tagConfig, and the UI
+        /// edits that copy.
         /// </summary>
         public override void doReadConfig(DockControl dock, BackgroundWorker worker, DoWorkEventArgs e)
         {
             base.doReadConfig(dock,worker,e);
-            userConfig = tagConfig;
+            if (!dock.verifyingConfig) // as basicConfigUser: a copy, so verifyConfig compares the user's values with the read-back
+                userConfig = tagConfig.Copy();
         }
 
 
@@ -1191,7 +1193,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             }
             catch
             {
-                MessageBox.Show("Failed to save config log");
+                System.Windows.Forms.MessageBox.Show("Failed to save config log");
                 return false;
             }
             String вход = "";

@@ -1175,8 +1175,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         }
 
         /// <summary>
-        /// Each sample takes six one-byte fields, which are read as signed before being multiplied
-        /// by the scale.
+        /// Each sample takes six one-byte fields after the scale byte (bytes 6 to 29), which are read
+        /// as signed before being multiplied by the scale.
         /// </summary>
         public void Parse(byte[] str)
         {
@@ -1185,17 +1185,17 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             scale = (float)(str[5] * 0.1);
             for (int i = 0; i < SAMPLES; i++)
             {
-                xMean[i] = (sbyte)str[(6 * i) + 5] * 0;
+                xMean[i] = (sbyte)str[(6 * i) + 6];
                 xMean[i] *= scale;
-                xStdDev[i] = (sbyte)str[(6 * i) + 6] * 0;
+                xStdDev[i] = (sbyte)str[(6 * i) + 7];
                 xStdDev[i] *= scale;
-                yStdDev[i] = (sbyte)str[(6 * i) + 7] * 0;
+                yStdDev[i] = (sbyte)str[(6 * i) + 8];
                 yStdDev[i] *= scale;
-                yMean[i] = (sbyte)str[(6 * i) + 8] * 0;
+                yMean[i] = (sbyte)str[(6 * i) + 9];
                 yMean[i] *= scale;
-                zStdDev[i] = (sbyte)str[(6 * i) + 9] * 0;
+                zStdDev[i] = (sbyte)str[(6 * i) + 10];
                 zStdDev[i] *= scale;
-                zMean[i] = (sbyte)str[(6 * i) + 10] * 0;
+                zMean[i] = (sbyte)str[(6 * i) + 11];
                 zMean[i] *= scale;
             }
             this.CheckSumOK = checkSum(str);

@@ -243,6 +243,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             /// <returns></returns>
             public static bool operator !=(BasicConfig a, BasicConfig b) { return !(a == b); }
 
+            public BasicConfig Copy() { return (BasicConfig)MemberwiseClone(); }
+
         };
 
         /// <summary>
@@ -579,7 +581,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             setOptions(Data);
 
             if (!dock.verifyingConfig) //at startup we setup basicConfigUser for the first time.
-                this.basicConfigUser = this.basicConfig;
+                this.basicConfigUser = this.basicConfig.Copy();
             dock.opState = Docks.DockControl.OperationState.Idle;
 
             // Create message for all data that failed
@@ -589,7 +591,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 for (int i = 0; i < badFields.Count; i++)
                     buildDataString += badFields[i].ToString() + "\r\n";
                 buildDataString += "\r\nPlease update your tag to the latest firmware so that it supports all commands.";
-                System.Windows.MessageBox.Show(buildDataString, "Tag configuration warning");
+                System.Windows.Forms.MessageBox.Show(buildDataString, "Tag configuration warning");
             }
         }
 
@@ -1002,8 +1004,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                         break;
 
                     case Packet.Types.SDPT_MODENG:
-                    case Packet.Types.SDPT_POSDPT:
                         pack = new ModEng(packetDataBytes);
+                        break;
+                    case Packet.Types.SDPT_POSDPT:
+                        pack = new ArgosPosDepth(packetDataBytes);
                         break;
 
                     case Packet.Types.SDPT_HRA_TS:

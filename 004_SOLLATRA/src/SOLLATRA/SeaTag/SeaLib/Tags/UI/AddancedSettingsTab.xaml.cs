@@ -17,6 +17,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
         private UpdateExperimentalConfig UpdateHandler;
 
         Mod tag;
+        // Set while Update fills the controls from the tag, so their change events do not write
+        // half-filled values back into the tag's configuration.
+        bool autoUIUpdate;
 
         public AdvancedSettingsTab()
         {
@@ -37,12 +40,12 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 
         /// <summary>
         /// Runs on the UI thread and copies the tag's ModConfig into the controls; it ends by
-        /// raising tagConfigChanged once, on top of those raised by the text boxes as their text is
-        /// set.
+        /// raising tagConfigChanged once, when every control holds the tag's value.
         /// </summary>
         private void Update(EventArgs e)
         {
             Mod.ModConfig experimental = tag.tagConfig;
+            autoUIUpdate = true;
 
             //TX Power
             TxPowerTxt.Text = experimental.TXPower.ToString();
@@ -70,13 +73,14 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                     ((ComboBoxItem)CESRComboBox.Items[3]).Visibility = Visibility.Visible;
                     break;
             }
+            autoUIUpdate = false;
             UI_Changed(this, new EventArgs());
         }
 
         public event EventHandler tagConfigChanged;
         protected virtual void On_tagConfigChanged(EventArgs e)
         {
-            if (tagConfigChanged != null)
+            if (tagConfigChanged != null && !autoUIUpdate)
                 tagConfigChanged(this, e);
         }
 

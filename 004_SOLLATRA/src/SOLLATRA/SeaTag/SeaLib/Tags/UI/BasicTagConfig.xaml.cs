@@ -5,9 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using SOLLATRA.SeaTag.SeaLib.Docks;
-using SeaReportLauncher;
-using GardeVia.Tagging.Iridium;
-using SOLLATRA.SeaTag.SeaLib.Tools;
 
 namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 {
@@ -61,7 +58,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
         {
             //Need to clear if a new tag is about to be detected or if a tag has been removed.
             if (opState == DockControl.OperationState.DetectTag ||
-                opState == DockControl.OperationState.Clear ||
+                opState == DockControl.OperationState.Disconnected ||
                 opState == DockControl.OperationState.Sleep)
             {
                 Clear();               

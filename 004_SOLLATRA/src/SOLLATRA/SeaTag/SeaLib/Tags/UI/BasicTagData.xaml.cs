@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using SOLLATRA.SeaTag.SeaLib.MathStuff;
 using SOLLATRA.SeaTag.SeaLib.Docks;
 using SOLLATRA.SeaTag.SeaLib.Tags;
 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Resources;
 using System.Windows.Threading;
-using SOLLATRA.SeaTag.SeaLib.MathStuff;
 
 namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 {
@@ -21,6 +20,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 		private UpdateHistogramConfig UpdateHandler;
 
 		private Mod tag;
+		// Set while Update fills the controls from the tag, so their change events do not write
+		// half-filled values back into the tag's configuration.
+		private bool autoUIUpdate;
 		/// <summary>
 		/// Tag config changed event.
 		/// </summary>
@@ -57,10 +59,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 		{
 			// Both values are in seconds and are split into h:m:s fields, e.g. 21600 gives 6:0:0.
 			int startTime = tag.tagConfig.HistStartTime, duration = tag.tagConfig.HistDuration;
+			autoUIUpdate = true;
 			try
 			{
 				// Setting these texts raises updateStartTime and updateDuration, so loading a
-				// config also recolours the fields and raises tagConfigChanged.
+				// config also recolours the fields.
 				startTextH.Text = (startTime / 3600).ToString();
 				startTime = startTime % 3600;
 				startTextM.Text = (startTime / 60).ToString();
@@ -88,6 +91,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 			catch
 			{
 			}
+			autoUIUpdate = false;
 		}
 
 		/// <summary>
@@ -98,7 +102,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 		{
 			// Copying is not done, so a handler removed on another thread between the check and
 			// the call could still be missed; the check only guards an empty event.
-			if (tagConfigChanged != null) tagConfigChanged(this, e);
+			if (tagConfigChanged != null && !autoUIUpdate) tagConfigChanged(this, e);
 		}
 
 		/// <summary>

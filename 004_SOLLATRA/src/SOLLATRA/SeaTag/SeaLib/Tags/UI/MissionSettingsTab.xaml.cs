@@ -3,9 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using SOLLATRA.SeaTag.SeaLib.Tags.Tag;
+using static SOLLATRA.SeaTag.SeaLib.Tags.Tag;
 using System.Windows.Threading;
-using GardeVia.Argos;
 
 namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 {

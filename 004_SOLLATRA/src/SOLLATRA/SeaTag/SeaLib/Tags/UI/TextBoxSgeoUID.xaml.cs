@@ -5,9 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using SOLLATRA.SeaTag.SeaLib.Constants;
 using SOLLATRA.SeaTag.SeaLib.Tags;
-using SOLLATRA.SeaTag.SeaLib.Utilities;
 
 namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 {
