@@ -56,8 +56,10 @@ namespace Tests.SeaLib
             return new Protocol().BuildCommand("0", "123", partial);
         }
 
-        public static void Receive(string text)
+        // Only the controller in use hears its tag: a stale one's late replies are dropped.
+        public void Receive(string text)
         {
+            if (IOConnections.dockController != this) return;
             Port.RXDataHandler rx = IOConnections.dockPort.GetRxDataInvocationList();
             new Thread(() => rx(IOConnections.dockPort, new Port.RXEventArgs(Encoding.ASCII.GetBytes(text)))) { IsBackground = true }.Start();
         }
@@ -190,10 +192,10 @@ namespace Tests.SeaLib
         {
             var dock = new DeviceDock();
             dock.opState = DockControl.OperationState.DetectTag;
-            DeviceDock.Receive(DeviceDock.Reply("HB,ON,2100"));
+            dock.Receive(DeviceDock.Reply("HB,ON,2100"));
             dock.WaitFor(DockControl.OperationState.Charging);
             Assert.Equal(2.1, dock.tag.Heart.CapacitorVoltage);
-            DeviceDock.Receive(DeviceDock.Reply("HB,OFF,2500"));
+            dock.Receive(DeviceDock.Reply("HB,OFF,2500"));
             dock.WaitFor(DockControl.OperationState.ConnectToTag);
             Thread.Sleep(800);  // CONNECT goes out twice, 300 ms apart
             Assert.Equal(3, dock.Sent.Count(c => c == "$B,0,CONNECT\r\n"));
@@ -201,7 +203,7 @@ namespace Tests.SeaLib
             // Unknown commands are not contact; a model with no tag class goes back to detection.
             Assert.Equal(DateTime.MinValue, dock.tag.LastDetected);
             dock.opState = DockControl.OperationState.DetectTag;
-            DeviceDock.Receive(DeviceDock.Reply("SR,1"));
+            dock.Receive(DeviceDock.Reply("SR,1"));
             Thread.Sleep(300);
             Assert.Equal(DockControl.OperationState.DetectTag, dock.opState);
             bool changed = false;
