@@ -3,6 +3,8 @@ using System.IO;
 using GardeVia.Core;
 using GardeVia.Tagging;
 using GardeVia.Tagging.Argos.Service;
+using SOLLATRA.SeaTag.SeaLib.Docks;
+using SOLLATRA.SeaTag.SeaLib.Positioning;
 
 namespace Example
 {
@@ -25,6 +27,10 @@ namespace Example
             using (var sw = File.CreateText(log.FilePath))
                 RawLog.Serialize(log, sw);
             Console.WriteLine("{0} entries written to {1}", log.Entries.Count, log.FilePath);
+
+            // BellaNex (SeaLib): a dock command frame with its checksum, and the longitude of a tag that saw noon at 12:45:26 UTC
+            Console.WriteLine(new Protocol().cmd_Get("123", Protocol.DataField.MODEL));
+            Console.WriteLine("Longitude: " + GeoMag.noonToLongitude(new DateTime(2014, 10, 11, 12, 45, 26)).ToString("F2"));
         }
     }
 }
