@@ -132,7 +132,8 @@ namespace SOLLATRA.Display
 
         /// <summary>
         /// Returns true when applying scaleFactor keeps the scale, whatever the rotation, inside the
-        /// allowed band; the unitLength read and the min/max unit length fields play no part in the test.
+        /// allowed band; the live transform's unitLength read first and the min/max unit length fields play
+        /// no part in the test.
         /// </summary>
         private bool checkZoom(float scaleFactor)
         {
