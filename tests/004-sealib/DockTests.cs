@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -14,8 +16,7 @@ namespace Tests.SeaLib
 {
     /// <summary>
     /// Mono cannot open the dock's serial port, so what this controller sends goes to a stand-in
-    /// tag; the tag's replies come back through the port's receive handler (IOConnections), on a
-    /// thread of their own, as received bytes do.
+    /// tag; the tag's replies come back through the port's receive handler (IOConnections).
     /// </summary>
     class DeviceDock : DockControl
     {
@@ -39,6 +40,7 @@ namespace Tests.SeaLib
             // load; this worker runs the same tag.doReadConfig as its DoWork handler.
             readConfigWorker = new BackgroundWorker { WorkerSupportsCancellation = true };
             readConfigWorker.DoWork += (s, e) => tag.doReadConfig(this, (BackgroundWorker)s, e);
+            new Thread(Deliver) { IsBackground = true }.Start();
         }
 
         public override void CmdOut(string cmd)
@@ -56,12 +58,24 @@ namespace Tests.SeaLib
             return new Protocol().BuildCommand("0", "123", partial);
         }
 
-        // Only the controller in use hears its tag: a stale one's late replies are dropped.
+        // As SerialPort.DataReceived: one delivery thread, replies in order, each a little after
+        // the previous handler returned. Only the controller in use hears its tag.
+        readonly BlockingCollection<string> replies = new BlockingCollection<string>();
+
         public void Receive(string text)
         {
-            if (IOConnections.dockController != this) return;
+            replies.Add(text);
+        }
+
+        void Deliver()
+        {
             Port.RXDataHandler rx = IOConnections.dockPort.GetRxDataInvocationList();
-            new Thread(() => rx(IOConnections.dockPort, new Port.RXEventArgs(Encoding.ASCII.GetBytes(text)))) { IsBackground = true }.Start();
+            foreach (string text in replies.GetConsumingEnumerable())
+            {
+                Thread.Sleep(5);
+                if (IOConnections.dockController == this)
+                    rx(IOConnections.dockPort, new Port.RXEventArgs(Encoding.ASCII.GetBytes(text)));
+            }
         }
 
         public void WaitFor(OperationState state)
@@ -101,6 +115,7 @@ namespace Tests.SeaLib
             Assert.Contains("$123,0,GT,MODEL,*9456\r\n", dock.Sent);
             Assert.True(mod.validConfigFlag);
             Assert.Equal(77, mod.basicConfig.UID);
+            Assert.Equal(300, mod.basicConfig.Srate);
             Assert.Equal(205, mod.basicConfig.SWRev);
             Assert.Equal(3, mod.basicConfig.ExpectedPacketCount);
             Assert.Equal("12AB3CD", mod.tagConfig.Argos_ID);
@@ -131,6 +146,39 @@ namespace Tests.SeaLib
             Assert.True(mod.verifyConfig(dock));
         }
 
+        // P18/P14: over a ZDock the handshake commands carry the prefix, as CmdOut's do. Mono opens
+        // COMn as ./COMn: here the machine's serial line, which takes writes with nothing on it.
+        [Fact]
+        public void ZDockHandshakeCommandsCarryThePrefix()
+        {
+            Process.Start("ln", "-sf /dev/ttyS0 COM250").WaitForExit();
+            var dock = new DeviceDock { dockType = DockControl.DockTypes.ZDOCK, port = new Port(250, 115200) };
+            var written = new List<string>();
+            dock.port.TxData += (s, e) => written.Add(Encoding.ASCII.GetString(((Port.TXEventArgs)e).buf));
+            Assert.True(dock.port.Open());
+            try
+            {
+                dock.CmdOut_handshake("#P\r\n", 1, 10);
+                dock.CmdOut_handshake(dock.tag, "$0,0,RB,*1\r\n", 1, 10);
+            }
+            finally { dock.port.Close(); }
+            Assert.Equal(new[] { "ATDU4\r#P\r\n", "ATDU12\r$0,0,RB,*1\r\n" }, written);
+        }
+
+        // P18: Main.DockChanged (WPF) sets the replaced controller Disconnected; the next ticks of
+        // its timers then neither send nor change its state.
+        [Fact]
+        public void ADisconnectedControllerStaysStill()
+        {
+            var old = new DeviceDock();
+            old.opState = DockControl.OperationState.Idle;
+            old.opState = DockControl.OperationState.Disconnected;
+            old.doIdle(null, EventArgs.Empty);  // a tag silent this long takes Idle back to DetectTag
+            old.doConnect(null, EventArgs.Empty);
+            Assert.Equal(DockControl.OperationState.Disconnected, old.opState);
+            Assert.Empty(old.Sent);
+        }
+
         [Fact]
         public void CommandsAreFramedWithTheirCrc()
         {
@@ -157,15 +205,6 @@ namespace Tests.SeaLib
             Assert.Equal(new[] { "RT", "OK" }, got.Select(c => c.Cmd));
             Assert.Equal("LOGSIZE,0,", got[0].Data);
             Assert.Equal("123", got[0].Src);
-
-            // A handler that waits for the next reply: that reply, parsed meanwhile, gets through.
-            var nested = new List<ProtocolCmd>();
-            p.Parse(Encoding.ASCII.GetBytes(DeviceDock.Reply("ID,123")), c =>
-            {
-                nested.Add(c);
-                if (c.Cmd == "ID") p.Parse(Encoding.ASCII.GetBytes(DeviceDock.Reply("RT,MODEL,101")), nested.Add);
-            });
-            Assert.Equal(new[] { "ID", "RT" }, nested.Select(c => c.Cmd));
         }
 
         [Fact]

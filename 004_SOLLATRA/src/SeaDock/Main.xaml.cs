@@ -228,6 +228,9 @@ namespace SeaDock
             // The menu and the Cancel button follow only the current controller.
             IOConnections.dockController.opStateChanged -= mainMenu.UpdateButtons;
             MyStatusBar.CancelButton.Click -= new RoutedEventHandler( IOConnections.dockController.cancel );
+            // The replaced controller stops: its timers end themselves outside their own states.
+            Formatter raw = IOConnections.dockController.rawCommsDisplay;
+            IOConnections.dockController.opState = DockControl.OperationState.Disconnected;
             switch (IOConnections.dockController.dockType)
             {
                 case DockControl.DockTypes.ZDOCK:
@@ -247,6 +250,8 @@ namespace SeaDock
                     IOConnections.dockController.opState = DockControl.OperationState.DetectTag;
                     break;
             }
+            // The raw data window goes on showing what the new controller sends.
+            IOConnections.dockController.rawCommsDisplay = raw;
         }
 
         public void TagStatusChangedSafe(object sender, EventArgs e)

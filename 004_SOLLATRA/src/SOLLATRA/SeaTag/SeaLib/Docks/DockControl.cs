@@ -1281,8 +1281,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
         {
             bool retVal = false;
             // Clears any earlier ACK first, so a stale signal does not count as an ACK for this
-            // command. Unlike CmdOut, this overload sends cmd without the ZDOCK prefix.
+            // command. As in CmdOut, a ZDOCK gets the prefix.
             cmdReceptionEvents[Protocol.Command.ACK.ToString()].Reset();
+            if (_dockType == DockTypes.ZDOCK)
+                cmd = "ATDU" + cmd.Length + "\r" + cmd;
             while ((retVal == false) && (retryCnt > 0))
             {
                 lock (port)
@@ -1313,9 +1315,12 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
         {
             bool retVal = false;
 
-            // During firmware upload the tag replies with ACK or NAK, but only the OK event is
-            // reset here, so an ACK signalled earlier can end the wait at once.
+            // During firmware upload the tag replies with ACK or NAK, so a stale OK or ACK is
+            // cleared before the wait. As in CmdOut, a ZDOCK gets the prefix.
             cmdReceptionEvents[Protocol.Command.OK.ToString()].Reset();
+            cmdReceptionEvents[Protocol.Command.ACK.ToString()].Reset();
+            if (_dockType == DockTypes.ZDOCK)
+                cmd = "ATDU" + cmd.Length + "\r" + cmd;
             while ((retVal == false) && (retries > 0))
             {
                 lock (port)
@@ -1447,8 +1452,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                        (_opState == OperationState.DetectTag))
                     {
                         // Any non-heartbeat reply during detection counts as a connection and
-                        // starts model identification.
-                        opState = OperationState.Connected;
+                        // starts model identification. That waits for the MODEL reply, which this
+                        // receive thread delivers, so it runs on a thread of its own.
+                        new Thread(() => opState = OperationState.Connected) { IsBackground = true }.Start();
                     }
                 }
             }

@@ -386,9 +386,6 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                             }
                         }
 
-                        // Reset before the handler runs: it may block (waiting for the next
-                        // reply), which another receive thread must then be able to parse.
-                        Reset();
                         if ((!frameError) && (commandHandler != null))
         {
                             string[] args = cmdStr.Split(FieldDelimiters);
@@ -417,6 +414,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                                 if ((args[0] == addr) || (args[0] == Protocol.ADR_BROADCAST)) commandHandler(pCmd);
                             }
                         }
+
+                        Reset();
                         commError |= frameError;
                 }
             }
