@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.SeaDockUpdate
 {
     /// <summary>
-    /// SeaDock's update check (Main.Window_Loaded, MainMenu.UpdateButton_Click) against the update
+    /// AutoUpdateDialog.ShowIfUpdateAvailable, which SeaDock's update check calls, against the update
     /// file of the stand-in server (stubs/update-server, newest SeaDock 2.1.0.7), read here from its
     /// folder.
     /// </summary>

@@ -179,6 +179,18 @@ namespace Tests.SeaLib
             Assert.Empty(old.Sent);
         }
 
+        // P8: choosing Closed in the Port menu is saved, so the next start leaves the port shut.
+        [Fact]
+        public void ClosedPortChoiceIsSaved()
+        {
+            DockConfig.data.DockCommPort = "COM3";
+            DockConfig.Save();
+            Assert.Equal(DockControl.OperationState.Disconnected, IOConnections.UpdatePort(new Port(), "Closed", 0));
+            DockConfig.data.DockCommPort = null;
+            Assert.True(DockConfig.Load());
+            Assert.Equal("Closed", DockConfig.data.DockCommPort);
+        }
+
         [Fact]
         public void CommandsAreFramedWithTheirCrc()
         {

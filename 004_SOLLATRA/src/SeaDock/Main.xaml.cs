@@ -212,6 +212,8 @@ namespace SeaDock
                     this.Title = "SeaDock " + this.GetType().Assembly.GetName().Version.ToString();
                     break;
             }
+            if (SeaDock.Properties.Settings.Default.IsBeta)
+                this.Title += " BETA";
         }
 
         /// <summary>

@@ -33,6 +33,10 @@ namespace SeaDock.User_Interface.Widgets
         private Dictionary<string, int> index = new Dictionary<string, int>();
         private Dictionary<string, string> labels = new Dictionary<string, string>();
         private int SN, AID;
+        /// <summary>
+        /// The data row of each decoded packet, in the order of the packets.
+        /// </summary>
+        private List<int> packetRows = new List<int>();
 
         /// <summary>
         /// This is updated from the checkbox Click handler and read by saveLog.
@@ -84,6 +88,7 @@ namespace SeaDock.User_Interface.Widgets
             index.TryGetValue("SENSOR #01", out sPos);
             index.TryGetValue(string.Format("SENSOR #{0}", sensorCount), out ePos);
             index.TryGetValue("Best level", out SIG2);
+            packetRows.Clear();
 
             for (int i = 0; i < data.Count; i++)
             {
@@ -180,6 +185,7 @@ namespace SeaDock.User_Interface.Widgets
                             packets.Add(new Undefined(packet));
                             break;
                     }
+                    packetRows.Add(i);
                 }
 
                 catch (Exception ex)
@@ -723,8 +729,8 @@ namespace SeaDock.User_Interface.Widgets
         }
 
         /// <summary>
-        /// Each source row is written back with an "SDPT_ARGOS," prefix. packets[i] is written
-        /// after data row i, and only when its checksum is OK or bad packets are included.
+        /// Each source row is written back with an "SDPT_ARGOS," prefix. Its decoded packet is
+        /// written after it, and only when its checksum is OK or bad packets are included.
         /// </summary>
         private bool saveLog(List<Packet> packets, int medianSig, string mfgStats)
         {
@@ -767,10 +773,11 @@ namespace SeaDock.User_Interface.Widgets
                         sw.Write("\r\n");
                 }
 
-                // Rows beyond the number of packets get no decoded line.
-                if (i < (packets.Count))
-                    if (packets[i].CheckSumOK || includeBadChecksumPackets)
-                        sw.WriteLine(packets[i].ToString());
+                // A row that could not be decoded gets no decoded line.
+                int p = packetRows.IndexOf(i);
+                if (p >= 0)
+                    if (packets[p].CheckSumOK || includeBadChecksumPackets)
+                        sw.WriteLine(packets[p].ToString());
             }
 
             sw.Close();

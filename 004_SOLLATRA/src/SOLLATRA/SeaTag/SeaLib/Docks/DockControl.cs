@@ -1219,14 +1219,14 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
             if ((!tag.validConfigFlag) && (tag.configWriteTries == 0))
             {
                 tag.configWriteTries++;
-                opState = OperationState.WriteConfig;
+                doWriteConfig();
             }
             else if (!tag.validConfigFlag)
             {
                 tag.configWriteTries = 0;
                 if (MessageBox.Show("Tag did not respond to all commands.\r\n\r\n Check your connection to the tag and confirm your tag has the latest firmware.\r\n\r\n Retry write?", "Tag configuration warning", System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.Yes)
                 {
-                    opState = OperationState.WriteConfig;
+                    doWriteConfig();
                 }
                 else
                 {

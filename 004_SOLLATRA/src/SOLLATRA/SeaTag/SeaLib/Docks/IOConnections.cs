@@ -105,6 +105,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
             if (PortName != null) port.id = PortnameToID(PortName);
             if (PortName == "Closed") {
                 DockConfig.data.DockCommPort = "Closed";
+                DockConfig.Save();
                 result = DockControl.OperationState.Disconnected;
                 return result;
             }

@@ -847,9 +847,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             if (!dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.ADDC, userConfig.TXDays.ToString()), retries:3, maxReadDelay: 3000)) //write user transmit days to tag
             { validConfigFlag = false; return; }
             //experimental bits
-            if (!dock.CmdOut_handshake(this, dock.protocol.cmd_SetProtected(this.ID.ToString(), DataField.ATXPWR, 255.ToString()), retries:3, maxReadDelay: 3000)) //write user TX Power tag
+            if (!dock.CmdOut_handshake(this, dock.protocol.cmd_SetProtected(this.ID.ToString(), DataField.ATXPWR, userConfig.TXPower.ToString()), retries:3, maxReadDelay: 3000)) //write user TX Power tag
             { validConfigFlag = false; return; }
-            if (!dock.CmdOut_handshake(this, dock.protocol.cmd_SetProtected(this.ID.ToString(), DataField.AVTXS, 3550.ToString()), retries:3, maxReadDelay: 3000)) //write user TX Start voltage to tag
+            if (!dock.CmdOut_handshake(this, dock.protocol.cmd_SetProtected(this.ID.ToString(), DataField.AVTXS, userConfig.AVTXs.ToString()), retries:3, maxReadDelay: 3000)) //write user TX Start voltage to tag
             { validConfigFlag = false; return; }
             if (!dock.CmdOut_handshake(this, dock.protocol.cmd_SetProtected(this.ID.ToString(), DataField.AVTXE, userConfig.AVTXe.ToString()),retries:3, maxReadDelay: 3000)) //write user TX stop voltage to tag
             { validConfigFlag = false; return; }

@@ -1145,15 +1145,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                     }
 
                     worker.ReportProgress(((int)((Double)(index) / fullPacketCount * 100.0)));
-                    // When sampling, each received packet is followed by a seek skipping
-                    // sampleInterval packets. Example: start 100, interval 5 reads 100, then seeks
-                    // to 106 (offset 101 plus 5).
+                    // When sampling, each received packet is followed by a seek to the packet
+                    // sampleInterval on from it. Example: start 100, interval 5 reads 100, then
+                    // seeks to 105 (offset 101, less 1, plus 5).
                     if (_PartialDLOptions.sampleInterval > 1 && dlRetryCount == 0)
                     {
                         //Set Sampling interval to (_PartialDLOptions.interval)
-                        dock.CmdOut(dock.protocol.cmd_LS("B", packetOffset + _PartialDLOptions.sampleInterval));
+                        dock.CmdOut(dock.protocol.cmd_LS("B", packetOffset - 1 + _PartialDLOptions.sampleInterval));
                         dock.WaitCmd(Docks.Protocol.Command.OK, 3000);
-                        packetOffset += _PartialDLOptions.sampleInterval;
+                        packetOffset += _PartialDLOptions.sampleInterval - 1;
                         System.Threading.Thread.Sleep(20);
                     }
                     dock.CmdOut(dock.protocol.cmd_AD("B", Docks.Protocol.DataField.LN)); // keep pushing!!!!

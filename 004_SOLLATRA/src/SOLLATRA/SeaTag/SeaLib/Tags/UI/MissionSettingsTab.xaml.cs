@@ -797,9 +797,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             MissionEndBox.Visibility = Visibility.Visible;
             ReleaseOptionsGroupBox.Visibility = Visibility.Visible;
             DatesBox.Visibility = Visibility.Visible;
-            // Every switch to an archival mission resets the end date to 30 days from today,
-            // overwriting any value loaded from the tag.
-            MissionEndCalendar.SelectedDate = DateTime.Today + new TimeSpan(30, 0, 0, 0);
+            // A switch to an archival mission by the user resets the end date to 30 days from
+            // today; while a tag is loaded (autoUIUpdate), its own end date stays.
+            if (!autoUIUpdate)
+                MissionEndCalendar.SelectedDate = DateTime.Today + new TimeSpan(30, 0, 0, 0);
             DataTransmissionBox.Visibility = Visibility.Visible;
             DataPacketsBox.Visibility = Visibility.Visible;
             TransmitSettingsBox.Visibility = Visibility.Visible;
@@ -870,7 +871,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             MissionEndBox.Visibility = Visibility.Visible;
             ReleaseOptionsGroupBox.Visibility = Visibility.Visible;
             DatesBox.Visibility = Visibility.Visible;
-            MissionEndCalendar.SelectedDate = DateTime.Today + new TimeSpan(30, 0, 0, 0);
+            if (!autoUIUpdate)
+                MissionEndCalendar.SelectedDate = DateTime.Today + new TimeSpan(30, 0, 0, 0);
             DataTransmissionBox.Visibility = Visibility.Visible;
             DataPacketsBox.Visibility = Visibility.Visible;
             TransmitSettingsBox.Visibility = Visibility.Visible;
