@@ -14,8 +14,9 @@ namespace Tests.SeaDockUpdate
     /// <summary>
     /// AutoUpdateDialog.ShowIfUpdateAvailable, which SeaDock's update check calls, against the update
     /// file of the stand-in server (stubs/update-server, newest SeaDock 2.1.0.7), read here from its
-    /// folder.
+    /// folder. Its message box must not meet the tracking display's forms.
     /// </summary>
+    [Collection("WinForms")]
     public class AutoUpdateDialogTests
     {
         static readonly string Url = new Uri(UpdateServerFixture.RepoPath("stubs", "update-server", "software", "Application_Updates.xml")).AbsoluteUri;
@@ -38,13 +39,11 @@ namespace Tests.SeaDockUpdate
             for (int i = 0; i < 100 && box == null; i++)
             {
                 Thread.Sleep(100);
-                box = Application.OpenForms.Cast<Form>().FirstOrDefault();
+                box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "SeaDock Update");
             }
             Assert.NotNull(box);
-            string title = box.Text;
             box.Invoke((Action)box.Close);
             check.Join();
-            Assert.Equal("SeaDock Update", title);
             Assert.False(result);
 
             Assert.True(AutoUpdateDialog.ShowIfUpdateAvailable(SettingsOf("SeaDock", "2.1.0.7"), Url));
