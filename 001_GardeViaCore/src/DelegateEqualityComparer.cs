@@ -35,7 +35,9 @@ namespace GardeVia.Core
         /// </summary>
         public bool Equals(T x, T y)
         {
-            if (y == null || x.GetType() != y.GetType())
+            if (x == null || y == null)
+                return x == null && y == null;
+            if (x.GetType() != y.GetType())
                 return false;
             return _equality(x, y);
         }

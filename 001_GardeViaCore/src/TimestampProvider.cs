@@ -54,9 +54,9 @@ namespace GardeVia.Core
 
             if (decYear == decimal.Zero)
             {
-                year = 0;
-                month = 0;
-                day = 0;
+                year = 1;
+                month = 1;
+                day = 1;
                 return new DateTime(year, month, day);
             }
 
@@ -68,6 +68,8 @@ namespace GardeVia.Core
             decDoy = (decYear - intYear) * (365 + leapDay);
             decDoy += (decimal).5;
             doy = (int)(Math.Floor(decDoy) + 1);
+            if (doy > 365 + leapDay) // the last half day rounds to the next new year
+                return new DateTime(intYear + 1, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
             /* length of months */
 

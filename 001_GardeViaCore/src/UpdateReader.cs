@@ -13,7 +13,7 @@ namespace GardeVia.Core
 
         public static Version GetLatestVersionFor(string application)
         {
-            var versions = from updateElem in GetUpdatesFor(application).Elements("Update")
+            var versions = from updateElem in GetUpdatesFor(application)?.Elements("Update") ?? Enumerable.Empty<XElement>()
                            let major = int.Parse(updateElem.Element("VersionMajor").Value)
                            let minor = int.Parse(updateElem.Element("VersionMinor").Value)
                            let build = int.Parse(updateElem.Element("VersionBuild").Value)

@@ -78,6 +78,7 @@ namespace Tests.Core
             Assert.Equal(2014.5, TimestampProvider.FractionalYear("2014.5"));
             Assert.Throws<Exception>(() => TimestampProvider.FractionalYear("2014/01/02"));
             Assert.Equal(new DateTime(2016, 3, 1), TimestampProvider.DateFromDecimalYear(2016 + 60m / 366));
+            Assert.Equal(new DateTime(2017, 1, 1), TimestampProvider.DateFromDecimalYear(2016.999m));
         }
 
         [Fact]
@@ -85,6 +86,9 @@ namespace Tests.Core
         {
             var byLength = new[] { "ab", "cd", "e" }.Distinct((x, y) => x.Length == y.Length, s => s.Length);
             Assert.Equal(new[] { "ab", "e" }, byLength);
+            var comparer = new DelegateEqualityComparer<string>((x, y) => x.Length == y.Length, s => s.Length);
+            Assert.True(comparer.Equals(null, null));
+            Assert.False(comparer.Equals(null, "ab"));
 
             var steps = "";
             var wrapped = new MemoryStream().ToDisposableObject(() => steps += "unmanaged;");
