@@ -295,7 +295,7 @@ namespace GardeVia.Tagging
                         if (line.Contains("LOG DOWNLOADED"))
                         {
                             // A date with no zone is treated as UTC.
-                            header.DownloadDate = DateTime.Parse(kv[1], null, System.Globalization.DateTimeStyles.AssumeUniversal);
+                            header.DownloadDate = DateTime.Parse(kv[1], null, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal);
                         }
 
                         if (line.Contains("TAG SERIAL"))
@@ -434,7 +434,7 @@ namespace GardeVia.Tagging
 
                         if (line.Contains("LOG DOWNLOADED"))
                         {
-                            header.DownloadDate = DateTime.Parse(kv[1], null, System.Globalization.DateTimeStyles.AssumeUniversal);
+                            header.DownloadDate = DateTime.Parse(kv[1], null, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal);
                         }
 
                         if (line.Contains("TAG SERIAL"))

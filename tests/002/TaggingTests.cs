@@ -75,6 +75,8 @@ namespace Tests.Tagging
             Assert.Equal(7, tag.UserId);
             Assert.Equal(new Version(2, 5), tag.Firmware);
             Assert.Equal(-3.0, tag.ClockOffset);
+            Assert.Equal(DateTimeKind.Utc, tag.DownloadDate.Kind);
+            Assert.Equal(new DateTime(2016, 5, 1, 12, 0, 0), tag.DownloadDate);
         }
 
         [Fact]
@@ -159,6 +161,7 @@ namespace Tests.Tagging
             Assert.True(DailyStatusFlagsExtensions.TryParse("[5]=no noon-storage error", out flags));
             Assert.Equal(DailyStatusFlags.NoNoon | DailyStatusFlags.LogError, flags);
             Assert.False(DailyStatusFlagsExtensions.TryParse("5", out flags));
+            Assert.False(DailyStatusFlagsExtensions.TryParse("5=lost clock", out flags));
         }
     }
 }

@@ -4,8 +4,8 @@ using System.Text;
 namespace GardeVia.Tagging.Packets {
     public static class DailyStatusFlagsExtensions {
         /// <summary>
-        /// Accepts only the form GetDescription produces; empty, whitespace or a string without
-        /// exactly one '=' returns false with value 0.
+        /// Accepts only the form GetDescription produces; empty, whitespace, a string without
+        /// exactly one '=' or a key shorter than two characters returns false with value 0.
         /// </summary>
         public static bool TryParse(string str, out DailyStatusFlags value) {
             value = 0;
@@ -14,7 +14,7 @@ namespace GardeVia.Tagging.Packets {
             }
 
             var parts = str.Split('=');
-            if (parts.Length != 2) {
+            if (parts.Length != 2 || parts[0].Length < 2) {
                 return false;
             }
 

@@ -13,7 +13,7 @@ namespace GardeVia.Tagging.Packets.Neo
         }
 
         /// <summary>
-        /// Needs a parent with a scope to look up the name; type ids above 0xFC cannot be stored in
+        /// Needs a parent with a scope to look up the name; type ids from 0xFC up cannot be stored in
         /// one byte.
         /// </summary>
         protected override bool ParseInternal(string data)
@@ -23,7 +23,7 @@ namespace GardeVia.Tagging.Packets.Neo
             var packetType = this.Parent.Scope.GetPacketByName(data.ToUpperInvariant());
             if (packetType == null)
                 return false;
-            if (packetType.TypeId > 0xfc)
+            if (packetType.TypeId >= 0xfc)
                 throw new NotSupportedException("MultiByte types");
             this.BytesInternal[0] = (byte)packetType.TypeId;
             
@@ -37,7 +37,7 @@ namespace GardeVia.Tagging.Packets.Neo
             if (!CheckStream(data, 1))
                 return false;
             byte key= (byte)data.ReadByte();
-            // Bytes 0xFC and up are rejected when read, though parsing allows 0xFC itself.
+            // Bytes 0xFC and up are rejected when read, as in parsing.
             if ( key >= 0xfc)
                 return false;
 
