@@ -9,7 +9,7 @@ namespace GardeVia.Core
 {
     public static class UpdateReader
     {
-        public static readonly Uri UpdateFileLocation = new Uri(ConfigurationManager.AppSettings["UpdateFileLocation"] ?? "http://gardevia.example/software/Application_Updates.xml");
+        public static readonly Uri UpdateFileLocation = new Uri(ConfigurationManager.AppSettings["UpdateFileLocation"] ?? "https://gardevia.example/software/Application_Updates.xml");
 
         public static Version GetLatestVersionFor(string application)
         {
