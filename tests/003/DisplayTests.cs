@@ -117,6 +117,8 @@ namespace Tests.Sollatra
 
             panel.Controls.OfType<TrackBar>().Single().Value = 180;
             Near(180, System.Math.Abs(td.Transform.currentRotationAngle), 0.01);
+            using (Bitmap b = Snap(td)) // grid labels still on the left edge
+                Assert.True(Count(b, 15, td.ClientSize.Height / 2, 12, p => p.R + p.G + p.B < 200 && p.B < 150) > 0);
             Key('+');
             Near(w / 4, WorldWidth);
 
@@ -139,6 +141,14 @@ namespace Tests.Sollatra
             Mouse("OnMouseUp", Left, 160, 160);
             Near(before * 60 / td.ClientSize.Width, WorldWidth, 0.1);
             Near(box.X, td.CenterWorld.X);
+
+            // dragged right and up: the square box stays above the start
+            box = World(130, 130);
+            Mouse("OnMouseDown", Left, 100, 160);
+            Mouse("OnMouseMove", Left, 160, 100);
+            Mouse("OnMouseUp", Left, 160, 100);
+            Near(box.X, td.CenterWorld.X);
+            Near(box.Y, td.CenterWorld.Y);
         }
 
         [Fact]
@@ -187,6 +197,9 @@ namespace Tests.Sollatra
             Snap(td).Dispose();
             Drag(Left, box.X + 20, box.Y + 8, box.X + 20, box.Y + 8);
             Assert.Equal(1, td.selectedMobile);
+
+            td.mobile.Clear();
+            Key('\t');
         }
 
         [Fact]

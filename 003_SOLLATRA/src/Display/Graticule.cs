@@ -176,9 +176,9 @@ namespace SOLLATRA.Display {
             top = (int)(top / spacing_y) * spacing_y;
             int leftAxisSide, topAxisSide;
 
-            // When the view turns the world x axis by 90 degrees or more, labels move to the other
-            // side so they stay on the left and top edges on screen.
-            if (System.Math.Abs(normxbasis_rad) >= System.Math.PI / 2) {
+            // When the view turns the world x axis nearer to upright than to level (45 to 135
+            // degrees either way), labels move to the other side, the one its lines still cross.
+            if (System.Math.Abs(System.Math.Abs(normxbasis_rad) - System.Math.PI / 2) < System.Math.PI / 4) {
                 leftAxisSide = 1;
                 topAxisSide = 0;
             } else {

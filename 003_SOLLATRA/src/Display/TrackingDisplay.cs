@@ -360,7 +360,7 @@ namespace SOLLATRA.Display
                     }
                     break;
                 case (char)9:
-                    if (mobile != null)
+                    if (mobile != null && mobile.Count > 0)
                         this.selectCurrentMobile((this.selectedMobile + 1) % mobile.Count);                    
                     Refresh();
                     break;
@@ -509,23 +509,23 @@ namespace SOLLATRA.Display
             if (e.Button == MouseButtons.Left)
             {
                 // With aspect correction the box is forced square by copying the larger drag
-                // distance, with its sign, onto the other axis.
+                // distance onto the other axis, in that axis's own direction.
                 if (this.correctAspectRatio)
                 {
                     int distX = e.X - (int)this.mouseDownCoord.X;
                     int distY = e.Y - (int)this.mouseDownCoord.Y;
                     int tempX;
                     int tempY;
-                    // For example a drag of (+40, -10) becomes (+40, +40), so the box is square
-                    // but the sign of the y drag is lost.
+                    // For example a drag of (+40, -10) becomes (+40, -40), so the box is square
+                    // and stays on the side the user dragged to.
                     if (System.Math.Abs(distX) > System.Math.Abs(distY))
                     {
                         tempX = e.X;
-                        tempY = (int)this.mouseDownCoord.Y + distX;
+                        tempY = (int)this.mouseDownCoord.Y + (distY < 0 ? -System.Math.Abs(distX) : System.Math.Abs(distX));
                     }
                     else
                     {
-                        tempX = (int)this.mouseDownCoord.X + distY;
+                        tempX = (int)this.mouseDownCoord.X + (distX < 0 ? -System.Math.Abs(distY) : System.Math.Abs(distY));
                         tempY = e.Y;
                     }
                     this.CreateSelectRect(tempX, tempY);
