@@ -211,7 +211,8 @@ namespace Tests.SeaLib
             string badCrc = "$0,123,OK,*1\r\n";
             string otherAddress = new Protocol().BuildCommand("7", "123", "OK");
             string noFields = "$0,123*\r\n";
-            bool err = p.Parse(Encoding.ASCII.GetBytes(badCrc + otherAddress + noFields + DeviceDock.Reply("RT,LOGSIZE,0") + "$0,12"), got.Add);
+            string crcTooBig = "$0,123,OK,*99999\r\n";  // five digits, above 65535
+            bool err = p.Parse(Encoding.ASCII.GetBytes(badCrc + otherAddress + noFields + crcTooBig + DeviceDock.Reply("RT,LOGSIZE,0") + "$0,12"), got.Add);
             Assert.True(err);
             Assert.False(p.Parse(Encoding.ASCII.GetBytes("3,OK,*\r\n"), got.Add));  // split frame, empty checksum
             Assert.Equal(new[] { "RT", "OK" }, got.Select(c => c.Cmd));
@@ -227,6 +228,9 @@ namespace Tests.SeaLib
             p.ParseBoot(Encoding.ASCII.GetBytes("#AC"), got.Add);
             p.ParseBoot(Encoding.ASCII.GetBytes("K\r\n#NAK\r\n#PAUSE\r\n"), got.Add);
             Assert.Equal(new[] { "ACK", "NAK", "PAUSE" }, got.Select(c => c.Cmd));
+            p.ParseBoot(Encoding.ASCII.GetBytes("#NAK,12,S113\r\n"), got.Add);  // a reply with data fields
+            Assert.Equal("NAK", got[3].Cmd);
+            Assert.Equal("12,S113", got[3].Data);
 
             got.Clear();
             string frame = DeviceDock.Reply("ID,123");

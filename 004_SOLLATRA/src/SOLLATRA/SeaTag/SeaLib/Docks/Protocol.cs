@@ -301,13 +301,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                             string[] args = cmdStr.Split(FieldDelimiters);
 
                             args[0] = args[0].Trim(new char[] { '#' });  //remove protocol start character
-                            string data = args[0];
-                            // Boot data is args[0] followed by args[4] onward, and only when there
-                            // are more than five fields.
-                            if (args.Length > 5)
-                            {
-                                for (int i = 4; i < args.Length; i++) data += "," + args[i];
-                            }
+                            // Boot data is every field after the command name, joined back with
+                            // commas: "#NAK,12,S113" gives "12,S113", and "#ACK" gives "".
+                            string data = String.Join(",", args, 1, args.Length - 1);
                             ProtocolCmd pCmd = new ProtocolCmd(args[0], data);
                             commandHandler(pCmd);
                         }
@@ -383,6 +379,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                             catch (FormatException)
                             {
                                 frameError = true;
+                            }
+                            catch (OverflowException)
+                            {
+                                frameError = true;  // five digits above 65535
                             }
                         }
 
