@@ -1009,9 +1009,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
 			CmdOut("z\r\n");CmdOut("z\r\n");CmdOut("z\r\n");CmdOut("z\r\n");CmdOut("z\r\n");
             CmdOut("z\r\n");CmdOut("z\r\n");CmdOut("z\r\n");CmdOut("z\r\n");CmdOut("z\r\n");
 
+            // Every way out of this worker leaves the state to uploadFirmwareWorkerCompleted, which
+            // runs on the thread that started the upload and goes back to DetectTag.
             if (!CmdOut_handshake(protocol.cmd_Ping(), HANDSHAKERETRY, 6000))
             {
-                opState = OperationState.DetectTag;
                 MessageBox.Show("Failed to find a tag.");
                 src.Close();
                 return;
@@ -1041,7 +1042,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
 
             if (!CmdOut_handshake(protocol.cmd_Erase(), 1, 15000))
             {
-                DateTime t = DateTime.Now.AddMilliseconds(3000);
+                MessageBox.Show("Failed to erase the tag's firmware.");
+                return;
             }
             
             // Records are sent from index 1 to Length-3, so the first line and the last two
@@ -1056,7 +1058,6 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                 if(LastCmdReceived.Cmd == Protocol.Command.PAUSE.ToString())
                 {
                     bw.ReportProgress(0);
-                    opState = OperationState.DetectTag;
                     MessageBox.Show("Please charge the tag and try uploading again.");
                     return;
                 }
@@ -1086,7 +1087,6 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                     progress = 0;
                     bw.ReportProgress(0);
                     Thread.Sleep(HANDSHAKERETRY);
-                    opState = OperationState.DetectTag;
                     MessageBox.Show("Failed to upload the firmware after " + timeoutCnt + " tries.");
                     
                     return;
@@ -1096,13 +1096,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
             if (CmdOut_handshake(tag, protocol.cmd_Reset(), 1, HANDSHAKETIMEOUT))
             {
                 // The ID is cleared because the tag must be identified again after reset. The
-                // state ends at DetectTag either way, since the line after this block overrides
-                // Idle.
+                // state ends at DetectTag either way (uploadFirmwareWorkerCompleted).
                 tag.ID = 0;
-                opState = OperationState.Idle;
                 lastDetectTime = DateTime.Now.TimeOfDay.Add(new TimeSpan(0, 0, 17));
             }
-            opState = OperationState.DetectTag;
             progress = 0;
         }
 
@@ -1122,6 +1119,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
         }
         private void uploadFirmwareWorkerCompleted(Object sender, RunWorkerCompletedEventArgs e)
         {
+            opState = OperationState.DetectTag;
             progress = 100;
             ulProgressChanged(this, new opStateChangedEventArgs(IOConnections.dockController.opState, IOConnections.dockController.opState));
         }
