@@ -65,6 +65,16 @@ namespace Tests.Positioning
             MagTempCompensation.calTable[120].mult = 1.0234;
             Assert.Equal(1023, MagTempCompensation.compensate(20.7, 1000));
             Assert.Equal(1000, MagTempCompensation.compensate(150, 1000));
+
+            // A curve file that stops at 49 degrees leaves the warmer readings uncompensated.
+            string curve = File.ReadAllText("resources/SGEO_StdMagTempCurve.txt");
+            try
+            {
+                File.WriteAllText("resources/SGEO_StdMagTempCurve.txt", string.Join("\n", curve.Split('\n').Take(150)));
+                MagTempCompensation.init();
+                Assert.Equal(1000, MagTempCompensation.compensate(60, 1000));
+            }
+            finally { File.WriteAllText("resources/SGEO_StdMagTempCurve.txt", curve); }
         }
     }
 }

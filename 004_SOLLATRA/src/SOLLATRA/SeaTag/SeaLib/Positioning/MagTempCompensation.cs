@@ -30,20 +30,23 @@ namespace SOLLATRA.SeaTag.SeaLib.Positioning
 		{
 			int count = 0;
 			// 201 slots, one per whole degree from -100 to 100, with index = temperature + 100.
+			// Each starts at multiplier 1, so a slot the file does not fill leaves the reading as
+			// it is.
 			calTable = new calTableEntry[201];
+			for (int i = 0; i < calTable.Length; i++) calTable[i] = new calTableEntry { temp = i - 100, mult = 1.0 };
 
 			try
 			{
 				// The path is relative to the current directory, and line k of the file must hold
 				// the entry for k - 100 degrees.
-				var reader = new System.IO.StreamReader("resources/SGEO_StdMagTempCurve.txt");
+				using (var reader = new System.IO.StreamReader("resources/SGEO_StdMagTempCurve.txt"))
 				while (!reader.EndOfStream)
 				{
 					var line = reader.ReadLine();
 					var values = new string[2];
 					values = line.Split('\t');
 					// A line without a tab, a non-numeric field or more than 201 lines throws and
-					// leaves initialized false.
+					// leaves initialized false; the slots after it keep multiplier 1.
 					calTable[count++] = new calTableEntry
                                             {
                                                 temp = Int32.Parse(values[0]),
