@@ -70,13 +70,14 @@ namespace SOLLATRA.SeaTag.SeaLib.Positioning
 				Process process = Process.Start(start);
 
 				StreamReader reader = process.StandardOutput;
-				// Waits up to 30 s; if the tool is still running, the output is not read and an
-				// empty string is returned.
+				// The output is read while the tool runs, so a full pipe cannot block it. Waits up
+				// to 30 s; if the tool is still running, an empty string is returned.
+				System.Threading.Tasks.Task<string> read = reader.ReadToEndAsync();
 				process.WaitForExit(30000);
 
 				if (process.HasExited)
 				{
-					output = reader.ReadToEnd();
+					output = read.Result;
 
 					if (output != "")
 						Console.WriteLine(output);
@@ -108,11 +109,13 @@ namespace SOLLATRA.SeaTag.SeaLib.Positioning
 				Process process = Process.Start(start);
 
 				StreamReader reader = process.StandardOutput;
+				// As in magMatch, the output is read while the tool runs, and a tool still running
+				// after 30 s yields an empty string.
+				System.Threading.Tasks.Task<string> read = reader.ReadToEndAsync();
 				process.WaitForExit(30000);
 
-				// As in magMatch, a tool still running after 30 s yields an empty string.
 				if (process.HasExited)
-					output = reader.ReadToEnd();
+					output = read.Result;
 			}
 			catch (Exception e)
 			{
