@@ -155,10 +155,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         #region Save
 
         /// <summary>Save </summary>
-        public static void Save()
+        public static bool Save()
         {
-            // Save errors are swallowed, so a read-only program folder loses changes without
-            // notice.
+            // As Load, returns false when the file could not be written (a read-only program
+            // folder, a write error), so the caller can tell the changes were not saved.
             try
             {
                 string filename = ConfigFileName;
@@ -169,7 +169,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             }
             catch
             {
+                return false;
             }
+            return true;
         }
         #endregion
 
