@@ -146,7 +146,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
         }
 
         /// <summary>
-        /// Reading the flag re-arms the setter, and a write has effect only while it is armed.
+        /// Reading the flag re-arms the setter, and a write has effect only while it is armed. An
+        /// error disarms it, so the error stays until it is read.
         /// </summary>
         public static bool CommError {
             get { 
@@ -155,7 +156,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                 return rV;
             }
             set {
-                if (_commErrorCanSet == true) _commError = value;
+                if (_commErrorCanSet == true) { _commError = value; _commErrorCanSet = !value; }
             }
 
         }

@@ -86,7 +86,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Positioning
 		{
 			_dailyPacketList = dailyPacketList;
 			_sensorPacketList = sensorPacketList;
-			_positionList = new ListBox();
+			_positionList = positionList;
 
 			_xMin = xMin;
 			_xMax = xMax;
