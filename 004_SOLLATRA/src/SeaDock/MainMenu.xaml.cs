@@ -23,7 +23,7 @@ namespace SeaDock
     public partial class MainMenu : UserControl
     {
 
-        private const string updateUrl = "http://www.tagvendor.example/WebSite/Files4Download/seatag/SeaDockAutoUpdateLatest.xml";
+        private const string updateUrl = "https://www.tagvendor.example/WebSite/Files4Download/seatag/SeaDockAutoUpdateLatest.xml";
         public Port dserial;                                                            
 
         public MainMenu()
