@@ -55,8 +55,8 @@ namespace SeaDock
             // Three-second interval.
             idleTimer.Interval = new TimeSpan(0, 0, 3);
             idleTimer.Start();
-            // The Close command is always allowed and goes through Exit, so closing by command
-            // also saves the configuration.
+            // The Close command is always allowed and closes the window, whose Closed handler runs
+            // Exit, so closing by command also saves the configuration, once.
             CommandBinding cb = new CommandBinding(ApplicationCommands.Close, new ExecutedRoutedEventHandler(Exit), new CanExecuteRoutedEventHandler(CloseCmdCanExecute));
             CommandBindings.Add(cb);
         }
@@ -168,7 +168,7 @@ namespace SeaDock
 
         private void Exit(object target, ExecutedRoutedEventArgs e)
         {
-            Exit();
+            Close();
         }
 
         private void Exit()
@@ -181,7 +181,6 @@ namespace SeaDock
             ArgosConfig.Save();
             ApplicationConfig.Save();
             IOConnections.Close();
-            Close();
         }
 
         /// <summary>
