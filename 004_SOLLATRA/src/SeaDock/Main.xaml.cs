@@ -186,10 +186,16 @@ namespace SeaDock
         /// <summary>
         /// Shows a percentage in the title only while a download or firmware upload is between 0
         /// and 100 exclusive. For example, progress 37 gives "SeaDock (37%) " followed by the
-        /// version, and progress 0 or 100 gives the plain title.
+        /// version, and progress 0 or 100 gives the plain title. Progress events come from the
+        /// dock's worker thread, so the call is queued on the dispatcher when made off the UI thread.
         /// </summary>
         public void UpdateTitle(object sender, opStateChangedEventArgs e)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, new EventHandler<opStateChangedEventArgs>(UpdateTitle), sender, e);
+                return;
+            }
             int i ;
             switch (IOConnections.dockController.opState)
             {
