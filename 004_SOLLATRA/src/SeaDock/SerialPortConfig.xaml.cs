@@ -7,6 +7,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Management;
 using System.IO.Ports;
+using System.Text.RegularExpressions;
 using SOLLATRA.Communication.Serial;
 using SOLLATRA.SeaTag.SeaLib.Docks;
 using SOLLATRA.SeaTag.SeaLib.Docks.UI;
@@ -85,9 +86,9 @@ namespace SeaDock
                     bool hasLinkedDevice = false;
                     foreach (NameData nd in devicenames)
                     {
-                        // Matching is by substring, so COM1 also matches a device named with COM10
-                        // and can overwrite its simple name.
-                        if (nd.friendlyName.Contains(str))
+                        // The port name must stand as a whole word, so COM1 does not match a
+                        // device named with COM10.
+                        if (Regex.IsMatch(nd.friendlyName, @"\b" + Regex.Escape(str) + @"\b"))
                         {
                             nd.simpleName = str;
                             hasLinkedDevice = true;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;
+using System.Text.RegularExpressions;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -120,13 +121,13 @@ namespace SeaDock
             // Add available COM port names to the list
             foreach (string name in portNames)
             {
-                // Each system port is attached to every friendly name that contains it as text, so
-                // "COM1" also matches a device named "...(COM10)".
+                // Each system port is attached to every friendly name that contains it as a whole
+                // word, so "COM1" does not match a device named "...(COM10)".
                 if (name.Contains("COM"))
                 {
                     bool newPort = false;
                     foreach (NameData nameData in ptNames)
-                        if (nameData.friendlyName.Contains(name))
+                        if (Regex.IsMatch(nameData.friendlyName, @"\b" + Regex.Escape(name) + @"\b"))
                         {
                             nameData.simpleName = name;
                             newPort = true;
