@@ -147,6 +147,8 @@ namespace SeaDock
         private void PortSelection_click(object sender, RoutedEventArgs e)
         {
             RadioButton button = (RadioButton)sender;
+            // A device that no system port name matched has no port to open.
+            if (button.Content == null) return;
             var openResult = IOConnections.UpdatePort(port, button.Content.ToString(), 0);   //uses much simpler dockport
 
             // unknown means the port change gave no new state, so the current state is kept.

@@ -204,6 +204,8 @@ namespace SeaDock
         private void PortSelection_click(object sender, RoutedEventArgs e)
         {
             RadioButton rb = (RadioButton)sender;
+            // A device that no system port name matched has no port to open.
+            if (rb.Content == null) return;
 
             // The "Closed" entry passes the text "Closed" on as the port name.
             // OperationState.unknown means the state did not change, so the current state is kept.
