@@ -78,15 +78,15 @@ namespace SeaDock.User_Interface.Widgets
             int plat, SIG2;
 
             // Counts every header key that contains "SENSOR". The sensor columns are assumed to
-            // run contiguously from "SENSOR #01" to "SENSOR #<count>", so 12 such keys give
-            // "SENSOR #12" as the last column.
+            // run contiguously from "SENSOR #01" to "SENSOR #<count>", numbered with at least two
+            // digits, so 12 such keys give "SENSOR #12" and 9 give "SENSOR #09" as the last column.
             sensorCount = index.Where(entry => entry.Key.Contains("SENSOR")).Count();
 
             // A missing header leaves the out value at 0, so lookups that miss read column 0 of
             // each row.
             index.TryGetValue("Platform ID No.", out plat);
             index.TryGetValue("SENSOR #01", out sPos);
-            index.TryGetValue(string.Format("SENSOR #{0}", sensorCount), out ePos);
+            index.TryGetValue(string.Format("SENSOR #{0:00}", sensorCount), out ePos);
             index.TryGetValue("Best level", out SIG2);
             packetRows.Clear();
 
