@@ -55,8 +55,8 @@ namespace SeaDock
             // Three-second interval.
             idleTimer.Interval = new TimeSpan(0, 0, 3);
             idleTimer.Start();
-            // The Close command is always allowed and goes through Exit, so closing by command
-            // also saves the configuration.
+            // The Close command is always allowed and closes the window, whose Closed handler runs
+            // Exit, so closing by command also saves the configuration, once.
             CommandBinding cb = new CommandBinding(ApplicationCommands.Close, new ExecutedRoutedEventHandler(Exit), new CanExecuteRoutedEventHandler(CloseCmdCanExecute));
             CommandBindings.Add(cb);
         }
@@ -168,7 +168,7 @@ namespace SeaDock
 
         private void Exit(object target, ExecutedRoutedEventArgs e)
         {
-            Exit();
+            Close();
         }
 
         private void Exit()
@@ -181,16 +181,21 @@ namespace SeaDock
             ArgosConfig.Save();
             ApplicationConfig.Save();
             IOConnections.Close();
-            Close();
         }
 
         /// <summary>
         /// Shows a percentage in the title only while a download or firmware upload is between 0
         /// and 100 exclusive. For example, progress 37 gives "SeaDock (37%) " followed by the
-        /// version, and progress 0 or 100 gives the plain title.
+        /// version, and progress 0 or 100 gives the plain title. Progress events come from the
+        /// dock's worker thread, so the call is queued on the dispatcher when made off the UI thread.
         /// </summary>
         public void UpdateTitle(object sender, opStateChangedEventArgs e)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, new EventHandler<opStateChangedEventArgs>(UpdateTitle), sender, e);
+                return;
+            }
             int i ;
             switch (IOConnections.dockController.opState)
             {
