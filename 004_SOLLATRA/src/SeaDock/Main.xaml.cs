@@ -178,7 +178,8 @@ namespace SeaDock
             // settings files are written or the port goes away.
             mainMenu.Exit();
             IOConnections.dockController.Stop();
-            ArgosConfig.Save();
+            if (!ArgosConfig.Save())
+                MessageBox.Show("The Argos IDs could not be saved.");
             ApplicationConfig.Save();
             IOConnections.Close();
         }
