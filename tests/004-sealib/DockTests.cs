@@ -146,6 +146,28 @@ namespace Tests.SeaLib
             Assert.True(mod.verifyConfig(dock));
         }
 
+        // M43: the release test sets the release time (RT) ten minutes ahead, not CDR_DAYS.
+        [Fact]
+        public void ReleaseTestSetsTheReleaseTime()
+        {
+            var dock = Identified();
+            Process.Start("ln", "-sf /dev/ttyS0 COM251").WaitForExit();
+            dock.port = new Port(251, 115200);
+            var written = new List<string>();
+            dock.port.TxData += (s, e) =>
+            {
+                written.Add(Encoding.ASCII.GetString(((Port.TXEventArgs)e).buf));
+                dock.Receive(DeviceDock.Reply("OK"));
+            };
+            Assert.True(dock.port.Open());
+            long now = (long)(DateTime.UtcNow - SOLLATRA.SeaTag.SeaLib.Tags.Packet.start).TotalSeconds;
+            try { ((Mod)dock.tag).doReleaseTestW(null, null); }
+            finally { dock.port.Close(); }
+            Assert.DoesNotContain(written, c => c.Contains("CDR_DAYS"));
+            string rt = Assert.Single(written, c => c.Contains(",ST,RT,")).Split(',')[4];
+            Assert.InRange(long.Parse(rt) - now, 595, 610);
+        }
+
         // P18/P14: over a ZDock the handshake commands carry the prefix, as CmdOut's do. Mono opens
         // COMn as ./COMn: here the machine's serial line, which takes writes with nothing on it.
         [Fact]

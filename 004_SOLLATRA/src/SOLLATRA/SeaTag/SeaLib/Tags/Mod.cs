@@ -1313,8 +1313,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         
 
         /// <summary>
-        /// Release test: sets archival mode, a start one day in the past and the clock, then puts
-        /// the dock to sleep. Handshake results are not checked.
+        /// Release test: sets archival mode, a start one day in the past, the clock and a release
+        /// time ten minutes ahead, then puts the dock to sleep. Handshake results are not checked.
         /// </summary>
         public override void doReleaseTestW(object sender, DoWorkEventArgs e)
         {
@@ -1327,7 +1327,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.DTM, DataTxModeToByte(userConfig.TXMode).ToString()), 3, 3000);
             dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.MST, userConfig.MissionStart.ToString()), 3, 3000);
             dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.CLOCK, ((int)(DateTime.Now.ToUniversalTime().Subtract(Packet.start).TotalSeconds)).ToString()), 3, 3000);
-            dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.CDR_DAYS, (((int)(DateTime.Now.ToUniversalTime().Subtract(Packet.start).TotalSeconds))+600).ToString()), 3, 3000);
+            dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.RT, (((int)(DateTime.Now.ToUniversalTime().Subtract(Packet.start).TotalSeconds))+600).ToString()), 3, 3000);
             dock.opState = DockControl.OperationState.Sleep;
             //PSAT Transmission testing using Archival Argos test mode (0x1) with Time On Animal spec set to past.
         }
