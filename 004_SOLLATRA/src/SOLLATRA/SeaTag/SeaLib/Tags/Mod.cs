@@ -448,10 +448,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 }
                 if (m.MissionStartCalendar.SelectedDate != null)
                     userConfig.MissionStart = (Int64)(((DateTime)(m.MissionStartCalendar.SelectedDate)).Subtract(Packet.start).TotalSeconds);
-                if (m.MissionEndCalendar.SelectedDate != null)
+                // A time that did not parse (end_d DateTime.MinValue) keeps the earlier
+                // MissionEnd, as the other fields keep their last valid value.
+                if (m.MissionEndCalendar.SelectedDate != null && end_d != DateTime.MinValue)
                 {
-                    // With DateTime.MinValue as end_d this gives a large negative number of
-                    // seconds.
                     userConfig.MissionEnd = (Int64)((DateTime)(end_d)).Subtract(Packet.start).TotalSeconds;
                 }
                 // Rebuilt from scratch on every change, so a box that was cleared also clears its
@@ -592,9 +592,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             {
                 userConfig.MissionStart = (Int64)(((DateTime)(u.MissionStartCalendar.SelectedDate)).Subtract(Packet.start).TotalSeconds);
             }
-            // End time is only stored when a date was picked. Otherwise the earlier MissionEnd is
-            // kept.
-            if (u.MissionEndCalendar.SelectedDate != null)
+            // End time is only stored when a date was picked and its time parsed. Otherwise the
+            // earlier MissionEnd is kept.
+            if (u.MissionEndCalendar.SelectedDate != null && end_d != DateTime.MinValue)
                 userConfig.MissionEnd = (Int64)((DateTime)(end_d)).Subtract(Packet.start).TotalSeconds;
             if (u.ArgosIDList.SelectedItem != null)
                 if (u.ArgosIDList.SelectedIndex == 0)
