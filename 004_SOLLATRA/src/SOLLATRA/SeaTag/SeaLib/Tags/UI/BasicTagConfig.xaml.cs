@@ -122,6 +122,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             //Set-up the visibility of elements
             BatteryStack.Visibility = System.Windows.Visibility.Hidden;
             SensorSamleGroup.Visibility = System.Windows.Visibility.Visible;
+            DPOnlyCheckBox.IsEnabled = true;
 
             // GEO-family tags subtract a daily packet size per expected packet; the other models
             // subtract the expected packet count directly. For example, logTotal 10000 with a
@@ -395,43 +396,44 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 }
 
                 DPOnlyCheckBox.IsChecked = false;
-                // SrateSeconds is not re-enabled here, so after an SGEO2 tag it can stay disabled.
                 SrateHours.IsEnabled = true;
                 SrateMins.IsEnabled = true;
+                SrateSeconds.IsEnabled = true;
 
                 SrateHours.Text = hours.ToString();
                 SrateMins.Text = mins.ToString();
                 SrateSeconds.Text = seconds.ToString();
 
+                try
+                {
                 switch (IOConnections.dockController.tag._Model)
                 {
                     case SOLLATRA.SeaTag.SeaLib.Tags.Tag.TagModel.SMOD:
-                        // Unlike the zero-rate branch this one is not in a try block, so a
-                        // division by zero here escapes the method.
+                        // As in UpdateMaxLogDays, a rate above 86400 gives 0 samples per day and the
+                        // division throws, which the catch below turns into an empty label.
                         packets = freeMem / (86400 / srate);
                         Mod mod = IOConnections.dockController.tag as Mod;
-                        // This path divides by 8 only when HighResAccelControl equals exactly 1,
-                        // unlike UpdateMaxLogDays, which divides by 7 when bits 0 and 1 are both
-                        // set, so the two can show different times for the same tag.
-                        if(mod.userConfig.HighResAccelControl == 0x01)
+                        // Same test and divisor as UpdateMaxLogDays: bits 0 and 1 both set divide
+                        // the day count by 7.
+                        if ((mod.userConfig.HighResAccelControl & 0x01) == 1 && (mod.userConfig.HighResAccelControl & 0x02) == 2)
                         {
-                            packets /= 8;
+                            packets /= 7;
                         }
                         break;
                     case SOLLATRA.SeaTag.SeaLib.Tags.Tag.TagModel.SMOD_B:
                         packets = freeMem / (86400 / srate);
                         Mod mod_b = IOConnections.dockController.tag as Mod;
-                        if(mod_b.userConfig.HighResAccelControl == 0x01)
+                        if ((mod_b.userConfig.HighResAccelControl & 0x01) == 1 && (mod_b.userConfig.HighResAccelControl & 0x02) == 2)
                         {
-                            packets /= 8;
+                            packets /= 7;
                         }
                         break;
                     case SOLLATRA.SeaTag.SeaLib.Tags.Tag.TagModel.SMOD_C:
                         packets = freeMem / (86400 / srate);
                         Mod mod_c = IOConnections.dockController.tag as Mod;
-                        if(mod_c.userConfig.HighResAccelControl == 0x01)
+                        if ((mod_c.userConfig.HighResAccelControl & 0x01) == 1 && (mod_c.userConfig.HighResAccelControl & 0x02) == 2)
                         {
-                            packets /= 8;
+                            packets /= 7;
                         }
                         break;
                     default:
@@ -447,6 +449,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                     MaxLogDays.Content = years.ToString("F2") + " years";
                 else
                     MaxLogDays.Content = packets.ToString() + " days"; 
+                }
+                catch
+                {
+                    MaxLogDays.Content = "";
+                }
             }
                    
         }
