@@ -152,7 +152,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 			{
 				// A null reference can occur while the control is still being built, when the
 				// handler fires before the box is ready; it is ignored rather than marked red.
-				if (err.Message == "Object reference not set to an instance of an object.")
+				if (err is NullReferenceException)
 				{
 					return;
 				}
@@ -241,6 +241,13 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 			catch (NullReferenceException)
 			{
 			}
+			catch (ArgumentOutOfRangeException)
+			{
+				// An hour count too large for a TimeSpan is out of range as well.
+				startTextH.Background = Brushes.Red;
+				startTextM.Background = Brushes.Red;
+				startTextS.Background = Brushes.Red;
+			}
 		}
 
 		private void updateDuration(object sender, TextChangedEventArgs e)
@@ -292,6 +299,12 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 			}
 			catch (NullReferenceException)
 			{
+			}
+			catch (ArgumentOutOfRangeException)
+			{
+				durationTextH.Background = Brushes.Red;
+				durationTextM.Background = Brushes.Red;
+				durationTextS.Background = Brushes.Red;
 			}
 		}
 
