@@ -49,11 +49,14 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
         public void updateArgosIDList(object sender, EventArgs e)
         {
             // Suppresses tagConfigChanged while the list is rebuilt. Clearing Items and restoring
-            // SelectedIndex both raise SelectionChanged.
+            // the selection both raise SelectionChanged.
             autoUIUpdate = true;
-            // The index, not the item, is remembered. If the radio list shrinks, the same index
-            // may point at a different ID or at nothing (-1).
-            int msel = ArgosIDList.SelectedIndex;
+            // The selected entry, not its index, is remembered, so the rebuilt list selects the
+            // same ID, keeps it when it is not among the radios (an ID appended by Update), and
+            // keeps the green mark Update gave the tag's ID.
+            ComboBoxItem msel = ArgosIDList.SelectedItem as ComboBoxItem;
+            ComboBoxItem[] old = new ComboBoxItem[ArgosIDList.Items.Count];
+            ArgosIDList.Items.CopyTo(old, 0);
             ArgosIDList.Items.Clear();
             ComboBoxItem cbi = new ComboBoxItem();
             // Index 0 is always this entry. Update relies on that when the tag's Argos_ID is "0".
@@ -73,7 +76,19 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                     }
                 }
             }
-            ArgosIDList.SelectedIndex = msel;
+            foreach (ComboBoxItem o in old)
+            {
+                ComboBoxItem n = null;
+                foreach (ComboBoxItem c in ArgosIDList.Items)
+                    if (c.Content.ToString() == o.Content.ToString())
+                        n = c;
+                if (n == null && o == msel)
+                    ArgosIDList.Items.Add(n = o);
+                if (n != null && o.Background == Brushes.Green)
+                    n.Background = Brushes.Green;
+                if (o == msel)
+                    ArgosIDList.SelectedItem = n;
+            }
             autoUIUpdate = false;
         }
 
@@ -822,7 +837,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                     Geo2RTMode.SelectedIndex = -1;
                     Geo2RTPSATMode.Visibility = Visibility.Collapsed;
                 }
-                else if (tag._Model == TagModel.SGEO2)
+                else if (tag._Model == TagModel.MOD_PERC1)
                 {
                     PTLoopsPanel.Visibility = Visibility.Collapsed;
                     PTDaysPanel.Visibility = Visibility.Collapsed;
@@ -1277,9 +1292,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 tag.userConfig.HighResAccelControl ^= 0x01;
                 tag.userConfig.HighResAccelControl |= 0x02;
                 tag.userConfig.HighResAccelControl ^= 0x02;
-                // HRA statistics cannot stay on without HRA. This clears the flag, but TxMode is
-                // not re-encoded here, unlike in HraStatsEnableCheckBox_Click.
+                // HRA statistics cannot stay on without HRA. As in HraStatsEnableCheckBox_Click,
+                // TxMode is re-encoded after the flag change.
                 tag.userConfig.TXMode.TxHraGstat = false;
+                tag.userConfig.TxMode = Mod.DataTxModeToByte(tag.userConfig.TXMode);
             }
         }
 
@@ -1369,21 +1385,21 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             switch (mode)
             {
                 // Index 0 (Disabled) also clears TxArchivalAcq. Enabled and Beacon differ only in
-                // TXPosOnly and TxDaily. These writes go to tagConfig, not userConfig.
+                // TXPosOnly and TxDaily. These writes go to userConfig, the settings to be written.
                 case 0: // disabled
-                    tag.tagConfig.TXMode.Archival = false;
-                    tag.tagConfig.TXMode.TxArchivalAcq = false;
-                    tag.tagConfig.TXMode.TxDaily = false;
+                    tag.userConfig.TXMode.Archival = false;
+                    tag.userConfig.TXMode.TxArchivalAcq = false;
+                    tag.userConfig.TXMode.TxDaily = false;
                     break;
                 case 1: // enabled 
-                    tag.tagConfig.TXMode.Archival = false;
-                    tag.tagConfig.TXMode.TXPosOnly = false;
-                    tag.tagConfig.TXMode.TxDaily = true;
+                    tag.userConfig.TXMode.Archival = false;
+                    tag.userConfig.TXMode.TXPosOnly = false;
+                    tag.userConfig.TXMode.TxDaily = true;
                     break;
                 case 2: //beacon
-                    tag.tagConfig.TXMode.Archival = false;
-                    tag.tagConfig.TXMode.TXPosOnly = true;
-                    tag.tagConfig.TXMode.TxDaily = false;
+                    tag.userConfig.TXMode.Archival = false;
+                    tag.userConfig.TXMode.TXPosOnly = true;
+                    tag.userConfig.TXMode.TxDaily = false;
                     break;
                 default:
                     break;
