@@ -67,7 +67,12 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             // Suppresses tagConfigChanged while items are cleared and re-added, since this changes
             // the selection in code rather than by the user.
             autoUIUpdate = true;
-            int selectedindex = ArgosIDList.SelectedIndex;
+            // The selected entry, not its index, is remembered, so the rebuilt list selects the
+            // same ID, keeps it when it is not among the radios (an ID appended by Update), and
+            // keeps the green mark Update gave the tag's ID.
+            ComboBoxItem selected = ArgosIDList.SelectedItem as ComboBoxItem;
+            ComboBoxItem[] old = new ComboBoxItem[ArgosIDList.Items.Count];
+            ArgosIDList.Items.CopyTo(old, 0);
             ArgosIDList.Items.Clear();
             ComboBoxItem item = new ComboBoxItem();
             item.Content = "Don't transmit";
@@ -85,9 +90,19 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 }
             }
 
-            // Restores the earlier index after rebuilding the list. If the list has shrunk, the
-            // saved index can now point at a different ID.
-            ArgosIDList.SelectedIndex = selectedindex;
+            foreach (ComboBoxItem o in old)
+            {
+                ComboBoxItem n = null;
+                foreach (ComboBoxItem c in ArgosIDList.Items)
+                    if (c.Content.ToString() == o.Content.ToString())
+                        n = c;
+                if (n == null && o == selected)
+                    ArgosIDList.Items.Add(n = o);
+                if (n != null && o.Background == Brushes.Green)
+                    n.Background = Brushes.Green;
+                if (o == selected)
+                    ArgosIDList.SelectedItem = n;
+            }
             autoUIUpdate = false;
         }
         protected virtual void On_tagConfigChanged(EventArgs e)
@@ -434,7 +449,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             PTLoopsPanel.Visibility = Visibility.Collapsed;
             PTDaysPanel.Visibility = Visibility.Collapsed;
             On_tagConfigChanged(EventArgs.Empty);
-            tag.userConfig.MissionType = Mod.MissionTypes.RealTimeTracking;
+            if (tag != null)
+                tag.userConfig.MissionType = Mod.MissionTypes.RealTimeTracking;
         }
         private void ArchivalRadio_Checked(object sender, RoutedEventArgs e)
         {
@@ -469,7 +485,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             {
                 // Sets a start of one day ago, in seconds from Packet.start in UTC, when the
                 // calendar still shows the 1970 value, so a tracking mission starts right away.
-                tag.userConfig.MissionStart = (long)((DateTime.Now.Subtract(new TimeSpan(1, 0, 0, 0)).ToUniversalTime() - Packet.start).TotalSeconds);
+                // Before the first Update (Defaults clicked) there is no tag yet.
+                if (tag != null)
+                    tag.userConfig.MissionStart = (long)((DateTime.Now.Subtract(new TimeSpan(1, 0, 0, 0)).ToUniversalTime() - Packet.start).TotalSeconds);
                 MissionStartCalendar.DisplayDate = date = DateTime.Now.Subtract(new TimeSpan(1, 0, 0, 0));
                 MissionStartCalendar.SelectedDate = date;
             }
@@ -488,7 +506,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             PTLoopsPanel.Visibility = Visibility.Visible;
             PTDaysPanel.Visibility = Visibility.Visible;
 
-            tag.userConfig.MissionType = Mod.MissionTypes.PSATWithRT;
+            if (tag != null)
+                tag.userConfig.MissionType = Mod.MissionTypes.PSATWithRT;
             On_tagConfigChanged(EventArgs.Empty);
         }
         private void ShelfMissionRadio_Checked(object sender, RoutedEventArgs e)
@@ -499,11 +518,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 
             DatesBox.Visibility = Visibility.Collapsed;
             DataTransmissionBox.Visibility = Visibility.Collapsed;
-            tag.userConfig.MissionType = Mod.MissionTypes.Shelf;
-            // Sets the start to 0 together with Archival, the pair that Update reads back as a
-            // Shelf mission.
-            tag.userConfig.MissionStart = 0;
-            tag.userConfig.TXMode.Archival = true;
+            // Before the first Update there is no tag to set.
+            if (tag != null)
+            {
+                tag.userConfig.MissionType = Mod.MissionTypes.Shelf;
+                // Sets the start to 0 together with Archival, the pair that Update reads back as a
+                // Shelf mission.
+                tag.userConfig.MissionStart = 0;
+                tag.userConfig.TXMode.Archival = true;
+            }
             On_tagConfigChanged(EventArgs.Empty);
         }
         private void TestMissionRadio_Checked(object sender, RoutedEventArgs e)
@@ -770,8 +793,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 tag.userConfig.HighResAccelControl |= 0x02;
                 tag.userConfig.HighResAccelControl ^= 0x02;
                 // Turning the acceleration feature off also drops its statistics packet, so the
-                // load estimate stops counting it.
+                // load estimate stops counting it; the byte form is rebuilt to match.
                 tag.userConfig.TXMode.TxHraGstat = false;
+                tag.userConfig.TxMode = Mod.DataTxModeToByte(tag.userConfig.TXMode);
             }
         }
 
