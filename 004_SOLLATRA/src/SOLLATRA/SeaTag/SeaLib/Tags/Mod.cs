@@ -611,12 +611,14 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         public void UpdateExperimentalOptions(object sender, EventArgs e)
         {
             // Defaults are set before TryParse. A failed Byte or Int32 parse still writes 0, which
-            // the range checks below then replace for the voltages. TXPower stays 0 in that case.
+            // the range checks below then replace for the voltages; a failed TXPower parse takes
+            // ATXPWR back.
             userConfig.TXPower = (byte)ATXPWR;
             userConfig.AVTXs = ATXS;
             userConfig.AVTXe = 3300;
             AdvancedSettingsTab a = sender as AdvancedSettingsTab;
-            Byte.TryParse(a.TxPowerTxt.Text, out userConfig.TXPower);
+            if (!Byte.TryParse(a.TxPowerTxt.Text, out userConfig.TXPower))
+                userConfig.TXPower = (byte)ATXPWR;
             Int32.TryParse(a.TxStartVTxt.Text, out userConfig.AVTXs);
             Int32.TryParse(a.TxEndVTxt.Text, out userConfig.AVTXe);
             UInt16.TryParse(a.AVTXDText.Text, out userConfig.AVTXd);
