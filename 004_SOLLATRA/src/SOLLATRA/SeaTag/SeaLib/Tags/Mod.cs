@@ -448,10 +448,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 }
                 if (m.MissionStartCalendar.SelectedDate != null)
                     userConfig.MissionStart = (Int64)(((DateTime)(m.MissionStartCalendar.SelectedDate)).Subtract(Packet.start).TotalSeconds);
-                if (m.MissionEndCalendar.SelectedDate != null)
+                // A time that did not parse (end_d DateTime.MinValue) keeps the earlier
+                // MissionEnd, as the other fields keep their last valid value.
+                if (m.MissionEndCalendar.SelectedDate != null && end_d != DateTime.MinValue)
                 {
-                    // With DateTime.MinValue as end_d this gives a large negative number of
-                    // seconds.
                     userConfig.MissionEnd = (Int64)((DateTime)(end_d)).Subtract(Packet.start).TotalSeconds;
                 }
                 // Rebuilt from scratch on every change, so a box that was cleared also clears its
@@ -592,9 +592,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             {
                 userConfig.MissionStart = (Int64)(((DateTime)(u.MissionStartCalendar.SelectedDate)).Subtract(Packet.start).TotalSeconds);
             }
-            // End time is only stored when a date was picked. Otherwise the earlier MissionEnd is
-            // kept.
-            if (u.MissionEndCalendar.SelectedDate != null)
+            // End time is only stored when a date was picked and its time parsed. Otherwise the
+            // earlier MissionEnd is kept.
+            if (u.MissionEndCalendar.SelectedDate != null && end_d != DateTime.MinValue)
                 userConfig.MissionEnd = (Int64)((DateTime)(end_d)).Subtract(Packet.start).TotalSeconds;
             if (u.ArgosIDList.SelectedItem != null)
                 if (u.ArgosIDList.SelectedIndex == 0)
@@ -611,12 +611,14 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         public void UpdateExperimentalOptions(object sender, EventArgs e)
         {
             // Defaults are set before TryParse. A failed Byte or Int32 parse still writes 0, which
-            // the range checks below then replace for the voltages. TXPower stays 0 in that case.
+            // the range checks below then replace for the voltages; a failed TXPower parse takes
+            // ATXPWR back.
             userConfig.TXPower = (byte)ATXPWR;
             userConfig.AVTXs = ATXS;
             userConfig.AVTXe = 3300;
             AdvancedSettingsTab a = sender as AdvancedSettingsTab;
-            Byte.TryParse(a.TxPowerTxt.Text, out userConfig.TXPower);
+            if (!Byte.TryParse(a.TxPowerTxt.Text, out userConfig.TXPower))
+                userConfig.TXPower = (byte)ATXPWR;
             Int32.TryParse(a.TxStartVTxt.Text, out userConfig.AVTXs);
             Int32.TryParse(a.TxEndVTxt.Text, out userConfig.AVTXe);
             UInt16.TryParse(a.AVTXDText.Text, out userConfig.AVTXd);
@@ -1313,8 +1315,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         
 
         /// <summary>
-        /// Release test: sets archival mode, a start one day in the past and the clock, then puts
-        /// the dock to sleep. Handshake results are not checked.
+        /// Release test: sets archival mode, a start one day in the past, the clock and a release
+        /// time ten minutes ahead, then puts the dock to sleep. Handshake results are not checked.
         /// </summary>
         public override void doReleaseTestW(object sender, DoWorkEventArgs e)
         {
@@ -1327,7 +1329,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.DTM, DataTxModeToByte(userConfig.TXMode).ToString()), 3, 3000);
             dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.MST, userConfig.MissionStart.ToString()), 3, 3000);
             dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.CLOCK, ((int)(DateTime.Now.ToUniversalTime().Subtract(Packet.start).TotalSeconds)).ToString()), 3, 3000);
-            dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.CDR_DAYS, (((int)(DateTime.Now.ToUniversalTime().Subtract(Packet.start).TotalSeconds))+600).ToString()), 3, 3000);
+            dock.CmdOut_handshake(this, dock.protocol.cmd_Set(this.ID.ToString(), DataField.RT, (((int)(DateTime.Now.ToUniversalTime().Subtract(Packet.start).TotalSeconds))+600).ToString()), 3, 3000);
             dock.opState = DockControl.OperationState.Sleep;
             //PSAT Transmission testing using Archival Argos test mode (0x1) with Time On Animal spec set to past.
         }
