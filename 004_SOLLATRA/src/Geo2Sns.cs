@@ -49,12 +49,12 @@ Tags
 			format = geoFormat;
 			type = (byte)Types.SDPT_GEO2SNS;
 			Byte.TryParse(str[1],out status);
-			DateTime.TryParse(str[2],out receptionTime);
-			double.TryParse(str[3],out temp);
-			double.TryParse(str[4],out magX);
-			double.TryParse(str[5],out magY);
-			double.TryParse(str[6],out magZ);
-			double.TryParse(str[7],out vSolar);
+			DateTime.TryParse(str[2],System.Globalization.CultureInfo.CreateSpecificCulture("en-US"), System.Globalization.DateTimeStyles.None, out receptionTime);
+			double.TryParse(str[3],System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out temp);
+			double.TryParse(str[4],System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out magX);
+			double.TryParse(str[5],System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out magY);
+			double.TryParse(str[6],System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out magZ);
+			double.TryParse(str[7],System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out vSolar);
 		}
 
 		public void Parse(byte[] str,int i) {
@@ -66,9 +66,8 @@ Tags
 			if(getByte(str,i+0) != type) error = true;
 			status = getByte(str,i+1);   
 			receptionTime = start.AddSeconds(getuInt(str,i+2));
-			// Temperature is read as an unsigned 32-bit value in thousandths of a degree, so
-			// values below zero cannot be shown.
-			temp = getuInt(str,i+6)*(double)0.001;
+			// Temperature is a signed 32-bit value in thousandths of a degree.
+			temp = getInt(str,i+6)*(double)0.001;
 			// Each axis is signed, in 10 nT units.
 			magX = getShort(str,i+10)*10;
 			magY = getShort(str,i+12)*10;
@@ -87,11 +86,11 @@ Tags
 			return "SDPT_GEO2SNS,"+
 				status + ","+
 				receptionTime.ToString(System.Globalization.CultureInfo.CreateSpecificCulture("en-US")) + ","+
-				temp + ","+
-				magX + ","+
-				magY + ","+
-				magZ + ","+
-				vSolar + "," +
+				temp.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
+				magX.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
+				magY.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
+				magZ.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
+				vSolar.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
                 (CheckSumOK.ToString()) + "\n";
 		}
 	}

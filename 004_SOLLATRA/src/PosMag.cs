@@ -9,8 +9,8 @@ Tags
 	public class PosMag:Packet
 	{
 		/// <summary>
-		/// The header lists one column, but the string[] constructor reads three fields and
-		/// ToString writes one value.
+		/// The header lists one column, ToString writes its one value and the string[]
+		/// constructor reads it back.
 		/// </summary>
 		private const string geoFormat = "SDPT_POSMAG,"+
 			"\"magnetic field magnitude daily avg (nT)\"";
@@ -40,9 +40,7 @@ Tags
 		public PosMag(string[] str) {
 			format = geoFormat;
 			type = (byte)Types.SDPT_POSMAG;
-			Byte.TryParse(str[1],out status);
-			DateTime.TryParse(str[2],out receptionTime);
-			double.TryParse(str[3],out m_avg);
+			double.TryParse(str[1],out m_avg);
 		}
 		
 		public void Parse(byte[] str,int i) {

@@ -198,8 +198,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 		}
 
         /// <summary>
-        /// Writes the fields in the PACKET_FORMAT order and includes the inherited type field
-        /// instead of aType.
+        /// Writes the fields in the PACKET_FORMAT order.
         /// </summary>
         public override string ToString()
         {
@@ -223,7 +222,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             gpsHeading + "," +
             bestDate + "," +
             compression + "," +
-            type + "," +
+            aType + "," +
             alarm + "," +
             concatenated + "," +
             date + "," +

@@ -72,11 +72,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 else
                     dayLength = TimeSpan.FromSeconds(0);
             }
-            double.TryParse(str[3], out vcap_avg);
-            DateTime.TryParse(str[4],out noonTime);
-            double.TryParse(str[5],out avgtemp);
-            double.TryParse(str[6], out vsol_avg);
-			double.TryParse(str[7],out avgmag_amplitude);
+            double.TryParse(str[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out vcap_avg);
+            DateTime.TryParse(str[4],System.Globalization.CultureInfo.CreateSpecificCulture("en-US"), System.Globalization.DateTimeStyles.None, out noonTime);
+            double.TryParse(str[5],System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out avgtemp);
+            double.TryParse(str[6], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out vsol_avg);
+			double.TryParse(str[7],System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out avgmag_amplitude);
             UInt16.TryParse(str[8],out argosTxSns);
            
         }
@@ -115,11 +115,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 
 				status + ","+
                 dayLength.TotalSeconds + ","+
-				vcap_avg + ","+
+				vcap_avg.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
                 noonTime.ToString(System.Globalization.CultureInfo.CreateSpecificCulture("en-US")) + ","+
-				avgtemp + ","+
-				vsol_avg + ","+
-				avgmag_amplitude + ","+
+				avgtemp.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
+				vsol_avg.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
+				avgmag_amplitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
 				argosTxSns+ "," +
                 CheckSumOK.ToString() +"\n";
 		}

@@ -59,11 +59,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			Byte.TryParse(str[1],out status);
             Int32.TryParse(str[2], out serialNumber);
             Int32.TryParse(str[3], out ArgoxTxSn);
-            DateTime.TryParse(str[4],out receptionTime);
-            double.TryParse(str[5], out vsol_avg);
-            double.TryParse(str[6], out vcap_avg);
-            double.TryParse(str[7], out avgtemp);
-            double.TryParse(str[8], out avgmag_amplitude);
+            DateTime.TryParse(str[4],System.Globalization.CultureInfo.CreateSpecificCulture("en-US"), System.Globalization.DateTimeStyles.None, out receptionTime);
+            double.TryParse(str[5], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out vsol_avg);
+            double.TryParse(str[6], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out vcap_avg);
+            double.TryParse(str[7], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out avgtemp);
+            double.TryParse(str[8], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out avgmag_amplitude);
         }
 		
 		/// <summary>
@@ -105,10 +105,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 				serialNumber + ","+
                  ArgoxTxSn+ "," +
 				receptionTime.ToString(System.Globalization.CultureInfo.CreateSpecificCulture("en-US")) + ","+
-				vsol_avg + ","+
-				vcap_avg + ","+
-				avgtemp + ","+
-				avgmag_amplitude + "," +
+				vsol_avg.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
+				vcap_avg.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
+				avgtemp.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
+				avgmag_amplitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
                 (CheckSumOK.ToString())+"\n";
 		}
 	}

@@ -45,10 +45,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 		/// </summary>
 		public GeoSNS(string[] str) {
 			format = geoSNSFormat;
+			type = (byte)Types.SDPT_GEOSNS;
 			a = new GeoSNSA();
 			b = new GeoSNSB();
-			DateTime.TryParse(str[1], out a.time);
-			double.TryParse(str[2], out a.temp);
+			DateTime.TryParse(str[1], System.Globalization.CultureInfo.CreateSpecificCulture("en-US"), System.Globalization.DateTimeStyles.None, out a.time);
+			double.TryParse(str[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out a.temp);
 			Int64.TryParse(str[3], out a.mag_x);
 			Int64.TryParse(str[4], out a.mag_y);
 			Int64.TryParse(str[5], out a.mag_z);
@@ -61,7 +62,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 		public override string ToString() {
 			return "SDPT_GEOSNS" +","+
 				a.time.ToString(System.Globalization.CultureInfo.CreateSpecificCulture("en-US")) + ","+
-				a.temp + ","+
+				a.temp.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
 				a.mag_x + ","+
 				a.mag_y + ","+
 				a.mag_z + ","+

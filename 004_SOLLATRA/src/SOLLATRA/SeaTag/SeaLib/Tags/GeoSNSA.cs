@@ -53,8 +53,8 @@ public class GeoSNSA:Packet
 			}
 	public void Parse(string[] str) {
 
-		DateTime.TryParse(str[1], out time);
-		double.TryParse(str[2], out temp);
+		DateTime.TryParse(str[1], System.Globalization.CultureInfo.CreateSpecificCulture("en-US"), System.Globalization.DateTimeStyles.None, out time);
+		double.TryParse(str[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out temp);
 		Int64.TryParse(str[3], out mag_x);
 		Int64.TryParse(str[4],out mag_y);
 		Int64.TryParse(str[5],out mag_z);
@@ -63,7 +63,7 @@ public class GeoSNSA:Packet
 	public override string ToString() {
  			return "SDPT_GEOSNSA" +","+
  			time.ToString(System.Globalization.CultureInfo.CreateSpecificCulture("en-US")) + ","+
- 			temp + ","+
+ 			temp.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","+
  			mag_x + ","+
  			mag_y + ","+
  			mag_z;        

@@ -175,27 +175,30 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         }
 
         /// <summary>
-        /// Reads a line split on commas, with s[0] being the type tag. The order matches ToString
-        /// minus the checksum column, and values that fail to parse stay at their defaults.
+        /// Reads a line split on commas, with s[0] being the type tag. The order matches ToString,
+        /// and values that fail to parse stay at their defaults.
         /// </summary>
         public ModSN2(string[] s)
         {
             type = (int)Types.SDPT_MODSN2;
             format = modSN2Format;
-            UInt16.TryParse(s[1], out argosTXSN);
-            DateTime.TryParse(s[2], out time);
-            Double.TryParse(s[3], out depth);
-            Double.TryParse(s[4], out solarV);
-            Double.TryParse(s[5], out capV);
-            Double.TryParse(s[6], out temp);
-            int.TryParse(s[7], out magX);
-            int.TryParse(s[8], out magY);
-            int.TryParse(s[9], out magZ);
-            Double.TryParse(s[10], out accelX);
-            Double.TryParse(s[11], out accelY);
-            Double.TryParse(s[12], out accelZ);
-            Double.TryParse(s[13], out accelDM);
-            Double.TryParse(s[14], out solarV8);
+            bool.TryParse(s[1], out CheckSumOK);
+            UInt16.TryParse(s[2], out argosTXSN);
+            DateTime.TryParse(s[3], CultureInfo.CreateSpecificCulture("en-US"), DateTimeStyles.None, out time);
+            Double.TryParse(s[4], out depth);
+            Double.TryParse(s[5], out solarV);
+            Double.TryParse(s[6], out capV);
+            // The line holds degrees; the field keeps thousandths, as Parse(byte[]) leaves it.
+            Double.TryParse(s[7], out temp);
+            temp *= 1000;
+            int.TryParse(s[8], out magX);
+            int.TryParse(s[9], out magY);
+            int.TryParse(s[10], out magZ);
+            Double.TryParse(s[11], out accelX);
+            Double.TryParse(s[12], out accelY);
+            Double.TryParse(s[13], out accelZ);
+            Double.TryParse(s[14], out accelDM);
+            Double.TryParse(s[15], out solarV8);
 
         }
 
@@ -232,7 +235,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             try
             {
                 solarV8 = (str[31] * 16) / 1000.0;
-                CheckSumOK = true;
+                CheckSumOK = checkSum(str);
             }
             catch
             {
@@ -512,9 +515,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 dayLength = new TimeSpan(0, 0, getuShort(str, 14) * 2);
                 vsol_avg = getuShort(str, 16) / 1000.0;
                 vcap_avg = getuShort(str, 18) / 1000.0;
-                // This reads the temperature as unsigned, so a value below zero in the raw field
-                // shows up as a large positive number. ModEng reads the same offset as signed.
-                avgTemp = getuShort(str, 20) / 100.0;
+                // Read as signed hundredths of a degree, as ModEng reads the same offset.
+                avgTemp = getShort(str, 20) / 100.0;
                 avgmag_amplitude = getuShort(str, 22) * 10u;
                 cdrRange = str[24];
                 cdrCountDown = str[25];
@@ -813,7 +815,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         public void Parse(string[] str)
         {
             bool.TryParse(str[1], out CheckSumOK);
-            DateTime.TryParse(str[2], out histStart);
+            DateTime.TryParse(str[2], CultureInfo.CreateSpecificCulture("en-US"), DateTimeStyles.None, out histStart);
             try
             {
                 // The duration is written as "hours:minutes" by ToString. For example, "2:30"
@@ -972,9 +974,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         }
 
         /// <summary>
-        /// Column 0 is the type tag, followed by time, sample rate, and then x, y and z for each
-        /// sample from column 3 onward. The status column that ToString writes is not read back
-        /// here.
+        /// Column 0 is the type tag, followed by time, sample rate, status, and then x, y and z for
+        /// each sample from column 4 onward, as ToString writes them.
         /// </summary>
         public void Parse(string[] str)
         {
@@ -984,11 +985,12 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 
             DateTime.TryParse(str[1], out time);
             double.TryParse(str[2], out sampleRate);
+            byte.TryParse(str[3], out status);
             for (int i = 0; i < SAMPLES; i++)
             {
-                double.TryParse(str[3 + (3 * i)], out accelX[i]);
-                double.TryParse(str[4 + (3 * i)], out accelY[i]);
-                double.TryParse(str[5 + (3 * i)], out accelZ[i]);
+                double.TryParse(str[4 + (3 * i)], out accelX[i]);
+                double.TryParse(str[5 + (3 * i)], out accelY[i]);
+                double.TryParse(str[6 + (3 * i)], out accelZ[i]);
             }
         }
 
@@ -1087,11 +1089,12 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 
         public void Parse(string[] str)
         {
-            DateTime.TryParse(str[1], out time);
-            bool.TryParse(str[2], out CheckSumOK);
+            bool.TryParse(str[1], out CheckSumOK);
+            DateTime.TryParse(str[2], out time);
+            float.TryParse(str[3], out scale);
             for (int i = 0; i < SAMPLES; i++)
             {
-                float.TryParse(str[i + 3], out stdDeviations[i]);
+                float.TryParse(str[i + 4], out stdDeviations[i]);
             }
         }
 
@@ -1226,7 +1229,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             string s = "SDPT_HRA_3XMS," + CheckSumOK + "," + time + "," + scale;
             for (int i = 0; i < SAMPLES; i++)
             {
-                s += "," + xStdDev[i] + "," + xMean[i] + "," + yStdDev[i] + "," + yMean[i] + "," + zStdDev[i] + "," + zMean[i] + ",";
+                s += "," + xStdDev[i] + "," + xMean[i] + "," + yStdDev[i] + "," + yMean[i] + "," + zStdDev[i] + "," + zMean[i];
             }
             return s;
         }

@@ -162,9 +162,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 		public static bool checkSum(byte[] str)  {
 			try {
 				byte sum = 0;
-				// The counter is a byte, so for arrays longer than 256 bytes it wraps around and
-				// the loop never ends.
-				for(byte i=0;i<str.Length-1;i++) {
+				for(int i=0;i<str.Length-1;i++) {
 					if(i != 30)
 						sum += str[i];
 				}
