@@ -76,20 +76,30 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                     }
                 }
             }
+            RestoreArgosIDs(ArgosIDList, old, msel);
+            autoUIUpdate = false;
+        }
+
+        /// <summary>
+        /// After an Argos ID list is rebuilt, selects the entry with the ID that was selected
+        /// (appending it if the rebuild left it out) and keeps the green mark of the entries that
+        /// had it. Both mission tabs rebuild their lists with it.
+        /// </summary>
+        internal static void RestoreArgosIDs(ComboBox list, ComboBoxItem[] old, ComboBoxItem selected)
+        {
             foreach (ComboBoxItem o in old)
             {
                 ComboBoxItem n = null;
-                foreach (ComboBoxItem c in ArgosIDList.Items)
+                foreach (ComboBoxItem c in list.Items)
                     if (c.Content.ToString() == o.Content.ToString())
                         n = c;
-                if (n == null && o == msel)
-                    ArgosIDList.Items.Add(n = o);
+                if (n == null && o == selected)
+                    list.Items.Add(n = o);
                 if (n != null && o.Background == Brushes.Green)
                     n.Background = Brushes.Green;
-                if (o == msel)
-                    ArgosIDList.SelectedItem = n;
+                if (o == selected)
+                    list.SelectedItem = n;
             }
-            autoUIUpdate = false;
         }
 
         protected virtual void On_tagConfigChanged(EventArgs e)

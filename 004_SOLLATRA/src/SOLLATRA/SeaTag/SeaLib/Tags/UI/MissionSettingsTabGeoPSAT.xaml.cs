@@ -90,19 +90,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 }
             }
 
-            foreach (ComboBoxItem o in old)
-            {
-                ComboBoxItem n = null;
-                foreach (ComboBoxItem c in ArgosIDList.Items)
-                    if (c.Content.ToString() == o.Content.ToString())
-                        n = c;
-                if (n == null && o == selected)
-                    ArgosIDList.Items.Add(n = o);
-                if (n != null && o.Background == Brushes.Green)
-                    n.Background = Brushes.Green;
-                if (o == selected)
-                    ArgosIDList.SelectedItem = n;
-            }
+            MissionSettingsTab.RestoreArgosIDs(ArgosIDList, old, selected);
             autoUIUpdate = false;
         }
         protected virtual void On_tagConfigChanged(EventArgs e)
