@@ -124,8 +124,8 @@ namespace GardeVia.Tagging
                 // checksum step.
                 case PacketNames.ERROR:
 
-                    packet = _factory.Create(251);
-                    packet.Fields[1].Parse(packetTag.Fields[1].Value as string);
+                    packet = _factory.Create((int)PacketNames.ERROR);
+                    packet.Fields[1].Parse(packetTag.Fields[1].Value);
                     packet.Fields[0].Parse("SDPT_ERROR");
                     return packet;
                 default:
