@@ -82,7 +82,7 @@ namespace GardeVia.Tagging.Packets.Neo
             result.Scope = this.Scope;
             // Used only in the exception text below.
             string errMessage = string.Format("SDPT_ERROR,{0}", message);
-            if (!(result as IPacket).Parse(new string[] { "SDPT_ERROR", message }))
+            if (!result.Parse(new string[] { "SDPT_ERROR", message }))
                 throw new PacketException(string.Format("Creation Failed: Error packet could not parse {0}", errMessage));
             return result;
         }
