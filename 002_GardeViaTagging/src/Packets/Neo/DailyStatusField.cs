@@ -24,13 +24,13 @@ namespace GardeVia.Tagging.Packets.Neo {
         }
 
         internal static object GetDailyStatusValue( BaseField field ) {
-            var foo = field as DailyStatusField;
-            return (DailyStatusFlags)(int)foo.GetValue<BigInteger>();
+            var statusField = field as DailyStatusField;
+            return (DailyStatusFlags)(int)statusField.GetValue<BigInteger>();
         }
 
         internal static object GetStringValue( BaseField field ) {
-            var foo = field as DailyStatusField;
-            return ( (DailyStatusFlags)(int)foo.GetValue<BigInteger>() ).GetDescription();
+            var statusField = field as DailyStatusField;
+            return ( (DailyStatusFlags)(int)statusField.GetValue<BigInteger>() ).GetDescription();
         }
 
         /// <summary>

@@ -79,12 +79,12 @@ namespace GardeVia.Tagging.Packets.Neo {
         /// Produces exactly Width bytes, little-endian two's complement. Any extra high-order bytes
         /// are dropped, and short values are padded with the sign byte.
         /// </summary>
-        protected byte[] GetBytesFromBigInteger( BigInteger bytes ) {
+        protected byte[] GetBytesFromBigInteger( BigInteger bigInt ) {
             byte[] retBytes;
-            var lstBytes = bytes.ToByteArray().ToList();
+            var lstBytes = bigInt.ToByteArray().ToList();
             if( IsSigned ) {
                 // If the byte array from the BigInteger is larger than the width, we must truncate it
-                if( bytes.Sign >= 0 ) {
+                if( bigInt.Sign >= 0 ) {
                     // If the bigInt is positive, pad it with zeros up to the width
                     while( lstBytes.Count < Width ) {
                         lstBytes.Add( 0x00 );
@@ -115,13 +115,13 @@ namespace GardeVia.Tagging.Packets.Neo {
 
         #region ValueProvider methods
         internal static object GetBigIntegerValue( BaseField field ) {
-            var foo = field as NumericField;
-            if( foo == null ) {
+            var numField = field as NumericField;
+            if( numField == null ) {
                 return null;
             }
             var bytes = field.GetBytes( false );
             byte[] amendBytes;
-            if( foo.IsSigned ) {
+            if( numField.IsSigned ) {
                 amendBytes = bytes;
             } else {
                 var lstBytes = bytes.ToList();
@@ -134,25 +134,25 @@ namespace GardeVia.Tagging.Packets.Neo {
         }
 
         internal static object GetStringValue( BaseField field ) {
-            var foo = field as NumericField;
-            if( foo == null ) {
+            var numField = field as NumericField;
+            if( numField == null ) {
                 return null;
             }
             // With no scaling the value is formatted in the invariant culture with "G29", which
             // drops trailing zeros. Scaled values use the current culture.
-            if( foo.Offset == 0M && foo.Multiplier == 1M ) {
-                return foo.GetValue<decimal>().ToString( "G29", CultureInfo.InvariantCulture );
+            if( numField.Offset == 0M && numField.Multiplier == 1M ) {
+                return numField.GetValue<decimal>().ToString( "G29", CultureInfo.InvariantCulture );
             } else {
-                return foo.GetValue<decimal>().ToString();
+                return numField.GetValue<decimal>().ToString();
             }
         }
 
         internal static object GetDoubleValue( BaseField field ) {
-            var foo = field as NumericField;
-            if( foo == null ) {
-                return foo;
+            var numField = field as NumericField;
+            if( numField == null ) {
+                return numField;
             }
-            return (double)foo.GetValue<decimal>();
+            return (double)numField.GetValue<decimal>();
 
         }
 
@@ -161,9 +161,9 @@ namespace GardeVia.Tagging.Packets.Neo {
         /// 21.
         /// </summary>
         internal static object GetDecimalValue( BaseField field ) {
-            var foo = field as NumericField;
-            var num = (BigInteger)foo.GetValue<BigInteger>();
-            return foo.Multiplier * (decimal)num + foo.Offset;
+            var numField = field as NumericField;
+            var num = numField.GetValue<BigInteger>();
+            return numField.Multiplier * (decimal)num + numField.Offset;
         }
 
         #endregion
