@@ -20,9 +20,9 @@ namespace GardeVia.Tagging.Packets {
 
             // Drops the first and last character of the key, so "[5]=lost clock" parses back to
             // flags 5; the text after '=' is ignored.
-            var p1 = parts[0].Remove(0, 1);
+            var numToParse = parts[0].Remove(0, 1);
             int flags;
-            if (!int.TryParse(p1.Remove(p1.Length - 1, 1), out flags)) {
+            if (!int.TryParse(numToParse.Remove(numToParse.Length - 1, 1), out flags)) {
                 return false;
             }
 
