@@ -3,8 +3,8 @@ namespace GardeVia.Tagging.Packets.Neo
     [System.Diagnostics.DebuggerDisplay("{TypeName}")]
     public class SamStatusField : NumericField
     {
-        public SamStatusField(IPacket packet, int ordianl, PacketFieldDescriptor descriptor)
-            : base(packet, ordianl, descriptor)
+        public SamStatusField(IPacket packet, int ordinal, PacketFieldDescriptor descriptor)
+            : base(packet, ordinal, descriptor)
         {
             // The status must fit a single unsigned byte with no scaling, so the raw byte is the
             // packed status.
