@@ -210,7 +210,7 @@ namespace GardeVia.Tagging
 
         public override RawLog LoadLog(FileInfo filePath)
         {
-            var results = new FileHelperAsyncEngine<ArgosLogLine>();
+            var engine = new FileHelperAsyncEngine<ArgosLogLine>();
 
             var targetFilePath = Path.GetFileNameWithoutExtension(filePath.FullName);
             targetFilePath = Path.Combine(filePath.Directory.FullName, targetFilePath + ".drl");
@@ -222,13 +222,13 @@ namespace GardeVia.Tagging
             // Chunks are appended with Concat and enumerated only at grouping. An empty chunk
             // means the file is exhausted.
             IEnumerable<ArgosLogLine> lines = Enumerable.Empty<ArgosLogLine>();
-            using (results.BeginReadFile(filePath.FullName))
+            using (engine.BeginReadFile(filePath.FullName))
             {
-                var next = results.ReadNexts(50);
+                var next = engine.ReadNexts(50);
                 while (next.Count() > 0)
                 {
                     lines = lines.Concat(next);
-                    next = results.ReadNexts(50);
+                    next = engine.ReadNexts(50);
                 }
             }
 
@@ -249,7 +249,7 @@ namespace GardeVia.Tagging
 
         public override async Task<RawLog> LoadLogAsync(FileInfo filePath, IProgress<string> progress)
         {
-            var results = new FileHelperAsyncEngine<ArgosLogLine>();
+            var engine = new FileHelperAsyncEngine<ArgosLogLine>();
             progress.Report("Loading ARGOS Log");
             var targetFilePath = Path.GetFileNameWithoutExtension(filePath.FullName);
             targetFilePath = Path.Combine(filePath.Directory.FullName, targetFilePath + ".drl");
@@ -260,7 +260,7 @@ namespace GardeVia.Tagging
                 SourceVersion = _sourceVersion
             };
             IEnumerable<ArgosLogLine> lines = Enumerable.Empty<ArgosLogLine>();
-            using (results.BeginReadFile(filePath.FullName))
+            using (engine.BeginReadFile(filePath.FullName))
             {
                 // ReadNext blocks and returns null at end of file, so each chunk of up to 50 rows
                 // is read on a pool thread.
@@ -269,7 +269,7 @@ namespace GardeVia.Tagging
                         List<ArgosLogLine> lg = new List<ArgosLogLine>();
                         for (var i = 0; i < 50; i++)
                         {
-                            var f = results.ReadNext();
+                            var f = engine.ReadNext();
                             if (f == null)
                             {
                                 break;
@@ -287,7 +287,7 @@ namespace GardeVia.Tagging
                         List<ArgosLogLine> lg = new List<ArgosLogLine>();
                         for (var i = 0; i < 50; i++)
                         {
-                            var f = results.ReadNext();
+                            var f = engine.ReadNext();
                             if (f == null)
                             {
                                 break;
