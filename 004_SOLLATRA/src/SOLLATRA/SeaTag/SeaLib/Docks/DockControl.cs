@@ -1192,7 +1192,6 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
                     int modelNum;
                     if (Int32.TryParse(outBuffer[1], out modelNum))
                     {
-                        Array a = Enum.GetValues(typeof(Tag.TagModel));
                         tag.Model = outBuffer[1];
                     }
                 }

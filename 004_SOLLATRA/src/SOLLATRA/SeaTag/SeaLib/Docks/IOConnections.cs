@@ -84,10 +84,6 @@ namespace SOLLATRA.SeaTag.SeaLib.Docks
         {
             DockControl.OperationState result = DockControl.OperationState.unknown;
 
-            var h1 = port.GetRxDataInvocationList();
-            var h2 = port.GetTxDataInvocationList();
-            var h3 = port.GetCloseInvocationList();
-            
             try
             {
                 port.Close();
