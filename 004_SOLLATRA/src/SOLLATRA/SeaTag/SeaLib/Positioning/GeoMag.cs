@@ -142,13 +142,13 @@ namespace SOLLATRA.SeaTag.SeaLib.Positioning
 					DateTime gpsTime = DateTime.Parse(split[10]);
 					TimeSpan dayLength = TimeSpan.Parse(split[11]);
 
-					int maxTemp, latMin, magStr;
+					int vcapAvg, vsolAvg, magStr;
 					double tempSum;
 
 					tempSum = double.Parse(split[12]);
-					maxTemp = int.Parse(split[13]);
+					vcapAvg = int.Parse(split[13]);
 
-					latMin = int.Parse(split[14]);
+					vsolAvg = int.Parse(split[14]);
 					magStr = int.Parse(split[15]);
 
 					// Counted before the day-length filter, so packets with short days still add
@@ -162,8 +162,8 @@ namespace SOLLATRA.SeaTag.SeaLib.Positioning
 
 						output = "Noon time(UTC): " + gpsTime.ToString() + "\nDay length: " + dayLength.ToString() + "h\n" +
 								"Average Temperature: " + (tempSum / 1000).ToString("F3") + "°c\n" +
-								"Average Capacitor Voltage: " + (maxTemp / 1000.0).ToString("F3") + "V\n" +
-								"Average solar panel voltage (mV)" + (latMin / 1000.0).ToString("F3") + "V\n" +
+								"Average Capacitor Voltage: " + (vcapAvg / 1000.0).ToString("F3") + "V\n" +
+								"Average solar panel voltage (mV)" + (vsolAvg / 1000.0).ToString("F3") + "V\n" +
 								"Average Magnetic field amplitude: " + magStr.ToString() + "nT\n";
 					}
 				}
