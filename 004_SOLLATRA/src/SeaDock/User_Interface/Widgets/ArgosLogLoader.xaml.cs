@@ -734,7 +734,7 @@ namespace SeaDock.User_Interface.Widgets
         /// </summary>
         private bool saveLog(List<Packet> packets, int medianSig, string mfgStats)
         {
-            int errors = 0;
+            int goodPackets = 0;
             StreamWriter sw;
             try
             {
@@ -755,10 +755,10 @@ namespace SeaDock.User_Interface.Widgets
             for (int i = 0; i < packets.Count; i++)
             {
                 if (packets[i].CheckSumOK)
-                    errors++;
+                    goodPackets++;
             }
 
-            sw.Write(header(argosDef, errors, packets.Count, medianSig, mfgStats));
+            sw.Write(header(argosDef, goodPackets, packets.Count, medianSig, mfgStats));
             for (int i = 0; i < data.Count; i++)
             {
                 sw.Write("SDPT_ARGOS,");
@@ -788,7 +788,7 @@ namespace SeaDock.User_Interface.Widgets
         /// Builds the summary block: tag identifiers, median signal, checksum count, statistics
         /// table, the header row and one format line per packet type.
         /// </summary>
-        private string header(string[] argosDef, int errors, int total, int medianSignalStrength, string mfgStats)
+        private string header(string[] argosDef, int goodPackets, int total, int medianSignalStrength, string mfgStats)
         {
             string head = "";
             head += " Example Oceanics Ltd SeaTag Log File\r\n";
@@ -797,7 +797,7 @@ namespace SeaDock.User_Interface.Widgets
             head += " Tag Serial number: " + SN.ToString() + "\r\n";
             head += " Tag Argos ID: " + AID.ToString() + "\r\n";
             head += " Median argos transmit signal strength: " + medianSignalStrength + "\r\n";
-            head += " Packets with checksum OK: " + errors + "/" + total + "\r\n";
+            head += " Packets with checksum OK: " + goodPackets + "/" + total + "\r\n";
 
             head += " ------Manufacturing Statistics-------\r\n";
             head += mfgStats + "\r\n";
