@@ -699,24 +699,24 @@ namespace SeaDock.User_Interface.Widgets
             {
                 try
                 {
-                    string[] q = file[i].Split(logDelim);
+                    string[] cells = file[i].Split(logDelim);
 
-                    for (int j = 0; j < q.Length; j++)
+                    for (int j = 0; j < cells.Length; j++)
                     {
                         // The replacement character is turned into a degree sign.
-                        if (q[j].Contains('�'))
+                        if (cells[j].Contains('�'))
                         {
-                            q[j] = q[j].Replace('�', '°');
+                            cells[j] = cells[j].Replace('�', '°');
                         }
                     }
 
-                    for (int f = 0; f < q.Length; f++)
+                    for (int f = 0; f < cells.Length; f++)
                     {
                         //get rid of quotes and escape chars of packets in csv logs
-                        q[f] = q[f].Trim(new char[] { '"', '\\' });
+                        cells[f] = cells[f].Trim(new char[] { '"', '\\' });
                     }
 
-                    data.Add(q);
+                    data.Add(cells);
                 }
 
                 catch (Exception e)
