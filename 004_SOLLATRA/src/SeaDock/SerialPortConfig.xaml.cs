@@ -50,13 +50,13 @@ namespace SeaDock
             // Rebuilding from scratch drops the XAML Closed button, so a new Closed entry is added
             // first.
             Ports.Children.Clear();
-            RadioButton closedButton = new RadioButton();
-            closedButton.FontFamily = new FontFamily("Arial");
-            closedButton.FontWeight = FontWeights.Bold;
-            closedButton.ToolTip = "Closed";
-            closedButton.Content = "Closed";
-            closedButton.Click += PortSelection_click;
-            Ports.Children.Add(closedButton);
+            RadioButton notShown = new RadioButton();
+            notShown.FontFamily = new FontFamily("Arial");
+            notShown.FontWeight = FontWeights.Bold;
+            notShown.ToolTip = "Closed";
+            notShown.Content = "Closed";
+            notShown.Click += PortSelection_click;
+            Ports.Children.Add(notShown);
 
             //lsit the com ports based on simple com and desktop port enumeration.
             string[] simpleComPorts = SerialPort.GetPortNames();
