@@ -44,7 +44,7 @@ namespace SOLLATRA.Communication
         public PacketParser()
         {
             flush();
-            headerBuffer = new byte[14];
+            headerBuffer = new byte[Packet.PACKET_HEADER_SIZE];
         }
 
         public PacketParser.PacketStatus parse(byte data)
@@ -54,14 +54,14 @@ namespace SOLLATRA.Communication
                 case SyncState.no_sync: 
                     this.packet = null; // SetNULL
                     
-                    if (data == 0xaa)
+                    if (data == Packet.SYNC_CHAR_1)
                     {
                         this.syncState = SyncState.phase1_sync;
                     }
                     break;
                     
                 case SyncState.phase1_sync: 
-                    if (data == 0x55)
+                    if (data == Packet.SYNC_CHAR_2)
                     {
                         this.syncState = SyncState.header;
                         this.packet = new Packet();
@@ -80,8 +80,7 @@ namespace SOLLATRA.Communication
                     {
                         this.packet = new Packet();
                         this.packet.SetHeader(headerBuffer);
-                        ushort temp = this.packet.calcHeaderChecksum();
-                        if (this.packet.headerCksum != temp)
+                        if (this.packet.headerCksum != this.packet.calcHeaderChecksum())
                         {
                             flush();
                             return (PacketStatus.PACKET_BAD_HEADER_CHECK);
