@@ -323,7 +323,7 @@ namespace SOLLATRA.Communication.Serial
 			    Port.RXEventArgs r = new Port.RXEventArgs(buf);
 			
 			    if (this.RxData != null)
-				    this.RxData(this,(EventArgs)r);
+				    this.RxData(this,r);
 		    }
 		}
 		
