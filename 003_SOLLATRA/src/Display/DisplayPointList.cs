@@ -174,11 +174,11 @@ namespace SOLLATRA.Display {
 
             transform.W2D(ref d1);
             transform.W2D(ref d2);
-            PenAlignment tmpa = p.Alignment;
+            PenAlignment savedAlignment = p.Alignment;
             p.Alignment = PenAlignment.Center;
 
             g.DrawLine(p, d1, d2);
-            p.Alignment = tmpa;
+            p.Alignment = savedAlignment;
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace SOLLATRA.Display {
 
 
             // set the pen alignment
-            PenAlignment tmpa = Pen_specialCurrent.Alignment;
+            PenAlignment savedAlignment = Pen_specialCurrent.Alignment;
             Pen_specialCurrent.Alignment = PenAlignment.Center;
 
             // prepare the matrix
@@ -266,7 +266,7 @@ namespace SOLLATRA.Display {
             g.DrawLine(Pen_specialCurrent, v0, v2);
 
             // reset the pen alignment
-            Pen_specialCurrent.Alignment = tmpa;
+            Pen_specialCurrent.Alignment = savedAlignment;
 
             // restore the transform
             g.Transform = transform.matrix;
@@ -403,8 +403,7 @@ namespace SOLLATRA.Display {
                 if (points.DisplayCount == 0) {
                     return null;
                 }
-                Point p2 = points.getPoint(points.DisplayCount - 1);
-                return p2;
+                return points.getPoint(points.DisplayCount - 1);
             }
         }
 
