@@ -330,8 +330,7 @@ namespace SOLLATRA.Display
 
         private void KeyPressHandler(Object sender, KeyPressEventArgs e)
         {
-            char ch = e.KeyChar;
-            switch (ch)
+            switch (e.KeyChar)
             {
                 case '+':
                     ZoomCenter(zoomFactor);
@@ -803,13 +802,11 @@ namespace SOLLATRA.Display
                 int visibleMobileCnt = 0;
                 if (this.mobile != null)
                 {
-                    int visMobileCnt = 0;
-                    foreach (DisplayPointList temp in this.mobile)
+                    foreach (DisplayPointList m in this.mobile)
                     {
-                        if (temp.visible)
-                            visMobileCnt += 1;
+                        if (m.visible)
+                            visibleMobileCnt += 1;
                     }
-                    visibleMobileCnt = visMobileCnt;
                 }
                 int height = (int)statusDisplay.GetHeightHint(visibleMobileCnt);
                 int width = (int)statusDisplay.GetWidthHint(visibleMobileCnt);
@@ -998,7 +995,7 @@ namespace SOLLATRA.Display
                     float screenratio = System.Math.Abs((float)ClientSize.Height / (float)ClientSize.Width);
                     float unitX = System.Math.Abs(p2.X - p0.X);
                     float unitY = System.Math.Abs(p2.Y - p0.Y);
-                    unitX = (float)System.Math.Max(unitX, unitY);
+                    unitX = System.Math.Max(unitX, unitY);
                     unitY = unitX * screenratio;
                     if (p0.X < p3.X)
                     {
