@@ -970,17 +970,16 @@ namespace SOLLATRA.Display
             get
             {
                 PointF tl = new PointF(0.0F, 0.0F);
-                // The corner names do not match the points they hold; the Rectangle is built in
-                // the order (0,0), (0,H), (W,H), (W,0).
-                PointF tr = new PointF(0.0F, ClientSize.Height);
-                PointF bl = new PointF(ClientSize.Width, ClientSize.Height);
-                PointF br = new PointF(ClientSize.Width, 0.0F);
+                // The Rectangle is built in the order (0,0), (0,H), (W,H), (W,0).
+                PointF bl = new PointF(0.0F, ClientSize.Height);
+                PointF br = new PointF(ClientSize.Width, ClientSize.Height);
+                PointF tr = new PointF(ClientSize.Width, 0.0F);
                 transform.D2W(ref tl);
-                transform.D2W(ref tr);
                 transform.D2W(ref bl);
                 transform.D2W(ref br);
+                transform.D2W(ref tr);
 
-                return new SOLLATRA.Math.Geometry.Rectangle((double)tl.X, (double)tl.Y, (double)tr.X, (double)tr.Y, (double)bl.X, (double)bl.Y, (double)br.X, (double)br.Y);
+                return new SOLLATRA.Math.Geometry.Rectangle((double)tl.X, (double)tl.Y, (double)bl.X, (double)bl.Y, (double)br.X, (double)br.Y, (double)tr.X, (double)tr.Y);
             }
             set
             {
