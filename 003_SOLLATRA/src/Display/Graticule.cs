@@ -123,7 +123,7 @@ namespace SOLLATRA.Display {
             PointF tr = p[0];
             m.Translate(tr.X, tr.Y, MatrixOrder.Append);
             g.Transform = m;
-            g.DrawString(txt, font, brush, new PointF((float)rp[0].X, (float)rp[0].Y));
+            g.DrawString(txt, font, brush, new PointF(rp[0].X, rp[0].Y));
             g.ResetTransform();
         }
 
