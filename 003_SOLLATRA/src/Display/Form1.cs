@@ -46,8 +46,7 @@ namespace SOLLATRA.Display
 				// keeps the device coordinates.
 				PointF mouseDownWorld = mouseDownCoord;
 				trackingDisplay.D2W(ref mouseDownWorld);
-				Point newP = new Point(mouseDownWorld.X,mouseDownWorld.Y,0);
-				points.Add(newP);
+				points.Add(new Point(mouseDownWorld.X,mouseDownWorld.Y,0));
 				// Invalidate only queues a repaint, so many move events during a drag can share
 				// one paint, unlike the immediate Refresh used by the buttons.
 				trackingDisplay.Invalidate();
