@@ -330,8 +330,7 @@ namespace SOLLATRA.Display
 
         private void KeyPressHandler(Object sender, KeyPressEventArgs e)
         {
-            char ch = e.KeyChar;
-            switch (ch)
+            switch (e.KeyChar)
             {
                 case '+':
                     ZoomCenter(zoomFactor);
@@ -803,13 +802,11 @@ namespace SOLLATRA.Display
                 int visibleMobileCnt = 0;
                 if (this.mobile != null)
                 {
-                    int visMobileCnt = 0;
-                    foreach (DisplayPointList temp in this.mobile)
+                    foreach (DisplayPointList m in this.mobile)
                     {
-                        if (temp.visible)
-                            visMobileCnt += 1;
+                        if (m.visible)
+                            visibleMobileCnt += 1;
                     }
-                    visibleMobileCnt = visMobileCnt;
                 }
                 int height = (int)statusDisplay.GetHeightHint(visibleMobileCnt);
                 int width = (int)statusDisplay.GetWidthHint(visibleMobileCnt);
@@ -973,17 +970,16 @@ namespace SOLLATRA.Display
             get
             {
                 PointF tl = new PointF(0.0F, 0.0F);
-                // The corner names do not match the points they hold; the Rectangle is built in
-                // the order (0,0), (0,H), (W,H), (W,0).
-                PointF tr = new PointF(0.0F, ClientSize.Height);
-                PointF bl = new PointF(ClientSize.Width, ClientSize.Height);
-                PointF br = new PointF(ClientSize.Width, 0.0F);
+                // The Rectangle is built in the order (0,0), (0,H), (W,H), (W,0).
+                PointF bl = new PointF(0.0F, ClientSize.Height);
+                PointF br = new PointF(ClientSize.Width, ClientSize.Height);
+                PointF tr = new PointF(ClientSize.Width, 0.0F);
                 transform.D2W(ref tl);
-                transform.D2W(ref tr);
                 transform.D2W(ref bl);
                 transform.D2W(ref br);
+                transform.D2W(ref tr);
 
-                return new SOLLATRA.Math.Geometry.Rectangle((double)tl.X, (double)tl.Y, (double)tr.X, (double)tr.Y, (double)bl.X, (double)bl.Y, (double)br.X, (double)br.Y);
+                return new SOLLATRA.Math.Geometry.Rectangle((double)tl.X, (double)tl.Y, (double)bl.X, (double)bl.Y, (double)br.X, (double)br.Y, (double)tr.X, (double)tr.Y);
             }
             set
             {
@@ -998,7 +994,7 @@ namespace SOLLATRA.Display
                     float screenratio = System.Math.Abs((float)ClientSize.Height / (float)ClientSize.Width);
                     float unitX = System.Math.Abs(p2.X - p0.X);
                     float unitY = System.Math.Abs(p2.Y - p0.Y);
-                    unitX = (float)System.Math.Max(unitX, unitY);
+                    unitX = System.Math.Max(unitX, unitY);
                     unitY = unitX * screenratio;
                     if (p0.X < p3.X)
                     {
