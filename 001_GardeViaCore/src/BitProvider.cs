@@ -37,46 +37,46 @@ namespace GardeVia.Core
 
         public static ulong ToUInt64(byte[] buffer,int offset,bool reverse)
         {
-            return (ulong)((long)((BigInteger)GetVariableByteInt(buffer,offset,8,reverse)));
+            return (ulong)((long)GetVariableByteInt(buffer,offset,8,reverse));
         }
         public static long ToInt64(byte[] buffer,int offset,bool reverse)
         {
-            return (long)((BigInteger)GetVariableByteInt(buffer, offset, 8, reverse));
+            return (long)GetVariableByteInt(buffer, offset, 8, reverse);
         }
         public static uint ToUInt32(byte[] buffer,int offset,bool reverse)
         {
-            return (uint)((int)((BigInteger)GetVariableByteInt(buffer, offset, 4, reverse)));
+            return (uint)((int)GetVariableByteInt(buffer, offset, 4, reverse));
         }
         public static int ToInt32(byte[] buffer,int offset,bool reverse)
         {
-            return (int)((BigInteger)GetVariableByteInt(buffer, offset, 4, reverse));
+            return (int)GetVariableByteInt(buffer, offset, 4, reverse);
         }
 
         public static uint ToUInt24(byte[] buffer,int offset,bool reverse)
         {
-            return (uint)((int)((BigInteger)GetVariableByteInt(buffer, offset, 3, reverse))) & 0xFFFFFF;
+            return (uint)((int)GetVariableByteInt(buffer, offset, 3, reverse)) & 0xFFFFFF;
         }
         public static int ToInt24(byte[] buffer,int offset,bool reverse)
         {
-            return (int)((BigInteger)GetVariableByteInt(buffer, offset, 3, reverse));
+            return (int)GetVariableByteInt(buffer, offset, 3, reverse);
         }
 
         public static ushort ToUInt16(byte[] buffer,int offset,bool reverse)
         {
-            return (ushort)((short)((BigInteger)GetVariableByteInt(buffer, offset, 2, reverse)));
+            return (ushort)((short)GetVariableByteInt(buffer, offset, 2, reverse));
         }
         public static short ToInt16(byte[] buffer,int offset,bool reverse)
         {
-            return (short)((BigInteger)GetVariableByteInt(buffer, offset, 2, reverse));
+            return (short)GetVariableByteInt(buffer, offset, 2, reverse);
         }
 
         public static byte ToUInt8(byte[] buffer,int offset)
         {
-            return (byte)((sbyte)((BigInteger)GetVariableByteInt(buffer, offset, 1,false)));
+            return (byte)((sbyte)GetVariableByteInt(buffer, offset, 1,false));
         }
         public static sbyte ToInt8(byte[] buffer,int offset)
         {
-            return (sbyte)((BigInteger)GetVariableByteInt(buffer, offset, 1,false));
+            return (sbyte)GetVariableByteInt(buffer, offset, 1,false);
         }
     }
 }
