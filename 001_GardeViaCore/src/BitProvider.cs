@@ -29,10 +29,10 @@ namespace GardeVia.Core
             _validateBuffer(buffer, offset, length);
             _validateOffset(offset);
 
-            var bits = buffer.Skip(offset).Take(length);
+            var bytes = buffer.Skip(offset).Take(length);
             if(reverse)
-                bits = bits.Reverse();
-            return new BigInteger(bits.ToArray());
+                bytes = bytes.Reverse();
+            return new BigInteger(bytes.ToArray());
         }
 
         public static ulong ToUInt64(byte[] buffer,int offset,bool reverse)
