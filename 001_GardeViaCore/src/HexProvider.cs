@@ -22,12 +22,12 @@ namespace GardeVia.Core
             for (char i = '0'; i <= '9'; i++)
             {
                 byte b = (byte)(i - '0');
-                _HexToVal.Add(i, (byte)b);
+                _HexToVal.Add(i, b);
             }
 
             for (int i = 0; i <= byte.MaxValue; i++)
             {
-                _ValToHex.Add((byte)i, ((int)i).ToString("X2"));
+                _ValToHex.Add((byte)i, i.ToString("X2"));
             }
         }
         private static Dictionary<char, byte> _HexToVal;
