@@ -274,7 +274,7 @@ namespace GardeVia.Core
             Byte[] data = { 0x00, buffer[startByte], buffer[startByte + 1], buffer[startByte + 2] };
             data[0] = (byte)((data[1] > 0x7F) ? 0xFF : 0x00);
 
-            return (Int32)((data[0] << 24) +
+            return ((data[0] << 24) +
                 (data[1] << 16) +
                 (data[2] << 8) +
                 data[3]);
@@ -287,7 +287,7 @@ namespace GardeVia.Core
             if (startByte + 3 >= buffer.Length)
                 throw new ArgumentException();
 
-            return (Int32)((buffer[startByte] << 24) +
+            return ((buffer[startByte] << 24) +
                 (buffer[startByte + 1] << 16) +
                 (buffer[startByte + 2] << 8) +
                 buffer[startByte + 3]);
