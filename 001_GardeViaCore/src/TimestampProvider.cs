@@ -8,8 +8,7 @@ namespace GardeVia.Core
         {
             try
             {
-                double ret = double.Parse(date);
-                return ret;
+                return double.Parse(date);
             }
             catch (Exception) { }
 
