@@ -93,11 +93,11 @@ namespace GardeVia.Core
             return HexConverter.ToInt24(this._buffer, 0);
         }
 
-        protected virtual void Dispose(bool final)
+        protected virtual void Dispose(bool disposing)
         {
             // The stream is disposed only on an explicit Dispose. The finalizer passes false and
             // leaves the stream to its own collection.
-            if (final)
+            if (disposing)
             {
                 this._baseStream.Dispose();
             }
