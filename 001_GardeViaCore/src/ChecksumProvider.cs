@@ -36,7 +36,7 @@ namespace GardeVia.Core
         }
         public static class CRC16
         {
-            const ushort CRC16_POLY = 33800;
+            const ushort CRC16_POLY = 0x8408;
             public static ushort Compute(byte[] data_p)
             {
                 return Compute(data_p, data_p.Length);
