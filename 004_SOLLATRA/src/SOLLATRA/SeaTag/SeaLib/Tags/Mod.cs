@@ -1198,60 +1198,60 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 System.Windows.Forms.MessageBox.Show("Failed to save config log");
                 return false;
             }
-            String вход = "";
-            вход += "Northwind Oceanics SeaTag Configuration Log File\r\n\r\n";
-            вход += "Log from SeaLib version:" + GetType().Assembly.GetName().Version.ToString() + "\r\n";
+            String output = "";
+            output += "Northwind Oceanics SeaTag Configuration Log File\r\n\r\n";
+            output += "Log from SeaLib version:" + GetType().Assembly.GetName().Version.ToString() + "\r\n";
             // The en-US culture keeps the timestamp format the same on every PC.
-            вход += "Tag configured on(UTC): " + DateTime.UtcNow.ToString(CultureInfo.CreateSpecificCulture("en-US")) + "\r\n";
-            вход += "Tag Serial number: " + ID.ToString() + "\r\n";
-            вход += "Tag User Identification number: " + basicConfig.UID.ToString() + "\r\n";
-            вход += "Tag Model: " + Model + "\r\n";
-            вход += "Tag clock (UTC): " + Packet.start.AddSeconds(basicConfig.Clock).ToString() + "\r\n";
-            вход += "Tag clock offset from PC clock (in seconds): " + (int)basicConfig.ClockOffset + "\r\n";
-            вход += "Tag HW version: " + basicConfig.HWRev + "\r\n";
-            вход += "Tag SW version: ";
+            output += "Tag configured on(UTC): " + DateTime.UtcNow.ToString(CultureInfo.CreateSpecificCulture("en-US")) + "\r\n";
+            output += "Tag Serial number: " + ID.ToString() + "\r\n";
+            output += "Tag User Identification number: " + basicConfig.UID.ToString() + "\r\n";
+            output += "Tag Model: " + Model + "\r\n";
+            output += "Tag clock (UTC): " + Packet.start.AddSeconds(basicConfig.Clock).ToString() + "\r\n";
+            output += "Tag clock offset from PC clock (in seconds): " + (int)basicConfig.ClockOffset + "\r\n";
+            output += "Tag HW version: " + basicConfig.HWRev + "\r\n";
+            output += "Tag SW version: ";
             // SWRev holds major*100 + minor. Example: 305 becomes "3.05".
-            вход += (basicConfig.SWRev / 100).ToString() + ".";
+            output += (basicConfig.SWRev / 100).ToString() + ".";
             if (basicConfig.SWRev % 100 < 10)
-                вход += "0" + (basicConfig.SWRev % 100);
+                output += "0" + (basicConfig.SWRev % 100);
             else
-                вход += (basicConfig.SWRev % 100);
-            вход += "\r\n";
-            вход += "Sampling rate(hh:mm:ss): " + sh + ":" + sm + ":" + sss + "\r\n";
-            вход += "Mission start date(UTC): " + utcTimeStart.ToString() + "\r\n";
+                output += (basicConfig.SWRev % 100);
+            output += "\r\n";
+            output += "Sampling rate(hh:mm:ss): " + sh + ":" + sm + ":" + sss + "\r\n";
+            output += "Mission start date(UTC): " + utcTimeStart.ToString() + "\r\n";
             if (tx.Archival == true)
-                вход += "Release date(UTC): " + utcTimeEnd.ToString() + "\r\n";
+                output += "Release date(UTC): " + utcTimeEnd.ToString() + "\r\n";
             else
-                вход += "\r\n";
-            вход += "Argos ID: " + tagConfig.Argos_ID + "\r\n";
-            вход += "Argos mission mode: ";
+                output += "\r\n";
+            output += "Argos ID: " + tagConfig.Argos_ID + "\r\n";
+            output += "Argos mission mode: ";
             // Mode is inferred from the stored values: start 0 means shelf, otherwise the archival
             // bit decides.
             if (tagConfig.MissionStart == 0)
-                вход += "On the Shelf\r\n";
+                output += "On the Shelf\r\n";
             else if (tx.Archival == true)
-                вход += "PSAT With RT Tracking\r\n";
+                output += "PSAT With RT Tracking\r\n";
             else
-                вход += "RT Tracking\r\n";
-            вход += "Argos transmit daily summary: " + tx.TxDaily + "\r\n";
-            вход += "Argos transmit depth histogram: " + tx.TxHistDepth + "\r\n";
-            вход += "Argos transmit sensor data: " + tx.TxSensor + "\r\n";
-            вход += "Argos transmit position only on animal: " + tx.TXPosOnly + "\r\n";
-            вход += "Argos transmit days: " + tagConfig.TXDays + "\r\n";
-            вход += "Argos transmit power: " + tagConfig.TXPower + "\r\n";
-            вход += "Argos transmit start voltage (mv): " + tagConfig.AVTXs + "\r\n";
-            вход += "Argos transmit stop voltage (mv): " + tagConfig.AVTXe + "\r\n";
-            вход += "Argos transmit current(mA): " + tagConfig.AVTXd + "\r\n";
-            вход += "Argos transmit delay(s): " + tagConfig.ATXrep + "\r\n";
-            вход += "Transmit when tag is vertical: " + ((tagConfig.SurfaceDetect & Mod.SURF_DET_VERT) == Mod.SURF_DET_VERT).ToString() + "\r\n";
-            вход += "Transmit using depth limit: " + ((tagConfig.SurfaceDetect & Mod.SURF_DET_DEPTH) == Mod.SURF_DET_DEPTH).ToString() + "\r\n";
-            вход += "Transmit using RF surface detection: " + ((tagConfig.SurfaceDetect & Mod.SURF_DET_RF) == Mod.SURF_DET_RF).ToString() + "\r\n";
-            вход += "Constant depth release days (0 for disabled): " + tagConfig.CDRDays + "\r\n";
-            вход += "Histogram timeframe(local/UTC): ";
+                output += "RT Tracking\r\n";
+            output += "Argos transmit daily summary: " + tx.TxDaily + "\r\n";
+            output += "Argos transmit depth histogram: " + tx.TxHistDepth + "\r\n";
+            output += "Argos transmit sensor data: " + tx.TxSensor + "\r\n";
+            output += "Argos transmit position only on animal: " + tx.TXPosOnly + "\r\n";
+            output += "Argos transmit days: " + tagConfig.TXDays + "\r\n";
+            output += "Argos transmit power: " + tagConfig.TXPower + "\r\n";
+            output += "Argos transmit start voltage (mv): " + tagConfig.AVTXs + "\r\n";
+            output += "Argos transmit stop voltage (mv): " + tagConfig.AVTXe + "\r\n";
+            output += "Argos transmit current(mA): " + tagConfig.AVTXd + "\r\n";
+            output += "Argos transmit delay(s): " + tagConfig.ATXrep + "\r\n";
+            output += "Transmit when tag is vertical: " + ((tagConfig.SurfaceDetect & Mod.SURF_DET_VERT) == Mod.SURF_DET_VERT).ToString() + "\r\n";
+            output += "Transmit using depth limit: " + ((tagConfig.SurfaceDetect & Mod.SURF_DET_DEPTH) == Mod.SURF_DET_DEPTH).ToString() + "\r\n";
+            output += "Transmit using RF surface detection: " + ((tagConfig.SurfaceDetect & Mod.SURF_DET_RF) == Mod.SURF_DET_RF).ToString() + "\r\n";
+            output += "Constant depth release days (0 for disabled): " + tagConfig.CDRDays + "\r\n";
+            output += "Histogram timeframe(local/UTC): ";
             if (tagConfig.HistLocalTime == true)
-                вход += "Local\r\n";
+                output += "Local\r\n";
             else
-                вход += "UTC\r\n";
+                output += "UTC\r\n";
             // Histogram start
             hs = hm = hh = 0;
             HistStart = tagConfig.HistStartTime;
@@ -1264,7 +1264,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 if (HistStart > 0)
                     hs = HistStart;
             }
-            вход += "Histogram start time: " + hh + ":" + hm + ":" + hs + "\r\n";
+            output += "Histogram start time: " + hh + ":" + hm + ":" + hs + "\r\n";
             // Histogram duration
             hs = hm = hh = 0;
             HistStart = tagConfig.HistDuration;
@@ -1277,36 +1277,36 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 if (HistStart > 0)
                     hs = HistStart;
             }
-            вход += "Histogram duration(hh:mm:ss): " + hh + ":" + hm + ":" + hs + "\r\n";
-            вход += "Log usage(packets): " + basicConfig.ExpectedPacketCount + "\r\n";
-            вход += "Log capacity(packets): " + basicConfig.LogTotal + "\r\n";
-            вход += "CESR(capacitor and battery equivalent series resistance in mOhm): " + tagConfig.CESR + "\r\n";
-            вход += "Battery type: ";
+            output += "Histogram duration(hh:mm:ss): " + hh + ":" + hm + ":" + hs + "\r\n";
+            output += "Log usage(packets): " + basicConfig.ExpectedPacketCount + "\r\n";
+            output += "Log capacity(packets): " + basicConfig.LogTotal + "\r\n";
+            output += "CESR(capacitor and battery equivalent series resistance in mOhm): " + tagConfig.CESR + "\r\n";
+            output += "Battery type: ";
             // Switches on userConfig.CESR while the line above prints tagConfig.CESR. Any other
             // value leaves the battery type line without a line break.
             switch(userConfig.CESR)
             {
                 case 400:
-                    вход += "No Battery\r\n";
+                    output += "No Battery\r\n";
                     break;
                 case 200:
-                    вход += "ST-MRPC buffer battery\r\n";
+                    output += "ST-MRPC buffer battery\r\n";
                     break;
                 case 395:
-                    вход += "ST-MRPS small lithium\r\n";
+                    output += "ST-MRPS small lithium\r\n";
                     break;
                 case 389:
-                    вход += "ST-MRPL large lithium\r\n";
+                    output += "ST-MRPL large lithium\r\n";
                     break;
             }
-            вход += "PT_Loops (priority transmission): " + tagConfig.PT_Loops + "\r\n";
-            вход += "PT_Days (priority transmission): " + tagConfig.PT_Days + "\r\n";
-            вход += "High-res acceleration compression: " + tagConfig.HighResAccelCompression + "\r\n";
-            вход += "High-res acceleration enabled: " + ((tagConfig.HighResAccelControl & HRA_ON) == HRA_ON).ToString() + "\r\n";
-            вход += "High-res acceleration storing: " + ((tagConfig.HighResAccelControl & HRA_STORE) == HRA_STORE).ToString() + "\r\n";
-            вход += "High-res acceleration statistics argos transmission: " + tagConfig.TXMode.TxHraGstat.ToString() + "\r\n";
-            вход += "------------------------------------------------------------------------------\r\n\r\n";
-            log_file.Write(вход);
+            output += "PT_Loops (priority transmission): " + tagConfig.PT_Loops + "\r\n";
+            output += "PT_Days (priority transmission): " + tagConfig.PT_Days + "\r\n";
+            output += "High-res acceleration compression: " + tagConfig.HighResAccelCompression + "\r\n";
+            output += "High-res acceleration enabled: " + ((tagConfig.HighResAccelControl & HRA_ON) == HRA_ON).ToString() + "\r\n";
+            output += "High-res acceleration storing: " + ((tagConfig.HighResAccelControl & HRA_STORE) == HRA_STORE).ToString() + "\r\n";
+            output += "High-res acceleration statistics argos transmission: " + tagConfig.TXMode.TxHraGstat.ToString() + "\r\n";
+            output += "------------------------------------------------------------------------------\r\n\r\n";
+            log_file.Write(output);
             log_file.Close();
 
             return true;
