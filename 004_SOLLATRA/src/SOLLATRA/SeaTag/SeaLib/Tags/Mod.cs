@@ -383,25 +383,25 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             HistogramTab b = (HistogramTab)sender;
             
             // start time
-            Int16 h;
-            Int16.TryParse(b.startTextS.Text, out h);
+            Int16 s;
+            Int16.TryParse(b.startTextS.Text, out s);
             Int16 m;
             Int16.TryParse(b.startTextM.Text, out m);
-            Int16 s;
-            Int16.TryParse(b.startTextH.Text, out s);
+            Int16 h;
+            Int16.TryParse(b.startTextH.Text, out h);
 
             //duration
-            Int16 dh;
-            Int16.TryParse(b.durationTextS.Text, out dh);
+            Int16 ds;
+            Int16.TryParse(b.durationTextS.Text, out ds);
             Int16 dm;
             Int16.TryParse(b.durationTextM.Text, out dm);
-            Int16 ds;
-            Int16.TryParse(b.durationTextH.Text, out ds);
+            Int16 dh;
+            Int16.TryParse(b.durationTextH.Text, out dh);
 
             // Values are Int16 but are widened to int before multiplying, so 23 h (82800 s) does
             // not overflow.
-            userConfig.HistStartTime = h + (m * 60) + (s * 3600);
-            userConfig.HistDuration = dh + (dm * 60) + (ds * 3600);
+            userConfig.HistStartTime = s + (m * 60) + (h * 3600);
+            userConfig.HistDuration = ds + (dm * 60) + (dh * 3600);
             // Throws if the radio button's IsChecked is null.
             userConfig.HistLocalTime = (Boolean)(b.localRadio.IsChecked);
         }
