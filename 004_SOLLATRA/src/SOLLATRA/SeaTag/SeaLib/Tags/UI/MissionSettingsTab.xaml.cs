@@ -649,23 +649,23 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             {
                 double ptotalCount = 0;
                 double pPriorityCount = 0;
-                double PriorityCount = 0;
-                // PriorityCount actually holds the HRA measurement period in seconds, read from
+                double period = 0;
+                // period holds the HRA measurement period in seconds, read from
                 // the label. If the label cannot be parsed it stays 0, and the HRA term is
                 // skipped.
-                double.TryParse(HraMeasurementRateText.Content as string, out PriorityCount);
+                double.TryParse(HraMeasurementRateText.Content as string, out period);
 
 
 
                 // check to see if HRA statistics are on, if so it will be equal to the block size
                 if (tag.userConfig.TXMode.TxHraGstat)
                 {
-                    if (PriorityCount > 0)
+                    if (period > 0)
                     {
                         // One HRA statistics message per period × compression × 24 seconds. For
                         // example, 0.64 × 100 × 24 = 1536 s, which gives 86400 / 1536 = 56.25
                         // messages a day.
-                        ptotalCount += (86400D / (PriorityCount * tag.userConfig.HighResAccelCompression * 24));
+                        ptotalCount += (86400D / (period * tag.userConfig.HighResAccelCompression * 24));
                     }
 
                 }
@@ -701,9 +701,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // counts toward the total only.
                 if (tag.userConfig.TXMode.TxHraGstat)
                 {
-                    if (PriorityCount > 0)
+                    if (period > 0)
                     {
-                        pPriorityCount += (86400D / (PriorityCount * tag.userConfig.HighResAccelCompression * 24));
+                        pPriorityCount += (86400D / (period * tag.userConfig.HighResAccelCompression * 24));
                     }
 
                 }
