@@ -822,20 +822,20 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 
         private void HraCompressionTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            TextBox find = sender as TextBox;
+            TextBox textBox = sender as TextBox;
             try
             {
                 UInt16 val=0;
-                UInt16.TryParse(find.Text,out val);
+                UInt16.TryParse(textBox.Text,out val);
                 // Only 1 to 500 is stored. Outside that range the text box is marked red and the
                 // earlier compression value is kept.
                 if (val >= 1 && val <= 500)
                 {
-                    find.Background = Brushes.Green;
+                    textBox.Background = Brushes.Green;
                     tag.userConfig.HighResAccelCompression = val;
                 }
                 else
-                    find.Background = Brushes.Red;
+                    textBox.Background = Brushes.Red;
 
                 UpdateHRAStats();
                 UpdatePacketLoadStats();
