@@ -128,59 +128,59 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 {
                     // Codes 8 to 10, 16, 21 and any other code not listed fall to Undefined, which
                     // keeps the raw bytes.
-                    switch(testBytes[0])
+                    switch((Types)testBytes[0])
                     {
-                        case 1:
+                        case Types.SDPT_GEODAILY:
                             rawDataPacket = new GeoDaily(testBytes);
                             break;
-                        case 2:
+                        case Types.SDPT_GEOSNSA:
                             rawDataPacket = new GeoSNSA(testBytes);
                             break;
-                        case 3:
+                        case Types.SDPT_GEOSNSB:
                             rawDataPacket = new GeoSNSB(testBytes);
                             break;
-                        case 4:
+                        case Types.SDPT_MODDAILY:
                             rawDataPacket = new ModDaily(testBytes);
                             break;
-                        case 5:
+                        case Types.SDPT_MODSNS:
                             rawDataPacket = new ModSNS(testBytes);
                             break;
-                        case 6:
+                        case Types.SDPT_MODSN2:
                             rawDataPacket = new ModSN2(testBytes);
                             break;
-                        case 7:
+                        case Types.SDPT_HST_DEPTH:
                             rawDataPacket = new Hst_Depth(testBytes);
                             break;
-                        case 11:
+                        case Types.SDPT_MODENG:
                             rawDataPacket = new ModEng(testBytes);
                             break;
-                        case 12:
+                        case Types.SDPT_POSDPT:
                             // Only this kind takes the row's location columns, because its payload
                             // carries depth alone.
                             rawDataPacket = new ArgosPosDepth(testBytes, latitude, longitude, locationClass, date);
                             break;
-                        case 18:
+                        case Types.SDPT_HRA_GS:
                             rawDataPacket = new AccelGforceTS(testBytes);
                             break;
-                        case 17:
+                        case Types.SDPT_HRA_TS:
                             rawDataPacket = new Accel3AxisTS(testBytes);
                             break;
-                        case 19:
+                        case Types.SDPT_HRA_3XMS:
                             rawDataPacket = new AccelMeanStdTS(testBytes);
                             break;
-                        case 20:
+                        case Types.SDPT_MODEN3:
                             rawDataPacket = new ModEn3(testBytes);
                             break;
-                        case 14:
+                        case Types.SDPT_GEO2DAILY:
                             rawDataPacket = new Geo2Daily(testBytes);
                             break;
-                        case 13:
+                        case Types.SDPT_GEO2ENG:
                             rawDataPacket = new Geo2Eng(testBytes);
                             break;
-                        case 15:
+                        case Types.SDPT_GEO2SNS:
                             rawDataPacket = new Geo2Sns(testBytes);
                             break;
-                        case 22:
+                        case Types.SDPT_POSMAG:
                             rawDataPacket = new PosMag(testBytes);
                             break;
                         default:

@@ -29,7 +29,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			format = PACKET_FORMAT;
 			size = PACKET_SIZE;
 			description = ARGOSPOSDEPTH_DESCRIPTION;
-			type = 12;
+			type = (byte)Types.SDPT_POSDPT;
 		}
 
 		public ArgosPosDepth(byte[] str)
@@ -37,7 +37,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			format = PACKET_FORMAT;
 			size = PACKET_SIZE;
 			description = ARGOSPOSDEPTH_DESCRIPTION;
-			type = 12;
+			type = (byte)Types.SDPT_POSDPT;
 
 			Parse(str);
 		}
@@ -50,7 +50,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			format = PACKET_FORMAT;
 			size = PACKET_SIZE;
 			description = ARGOSPOSDEPTH_DESCRIPTION;
-			type = 12;
+			type = (byte)Types.SDPT_POSDPT;
 
 			Parse(str);
 			lat = _lat;
@@ -64,7 +64,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			format = PACKET_FORMAT;
 			size = PACKET_SIZE;
 			description = ARGOSPOSDEPTH_DESCRIPTION;
-			type = 12;
+			type = (byte)Types.SDPT_POSDPT;
 
 			Parse(str);
 		}

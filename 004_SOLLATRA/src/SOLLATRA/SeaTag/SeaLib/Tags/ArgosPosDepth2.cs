@@ -33,7 +33,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			format = PACKET_FORMAT;
 			size = PACKET_SIZE;
 			description = ARGOSPOSDEPTH_DESCRIPTION;
-			type = 21;
+			type = (byte)Types.SDPT_POSDP2;
 		}
 
 		public ArgosPosDepth2(byte[] str)
@@ -41,7 +41,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             format = PACKET_FORMAT;
 			size = PACKET_SIZE;
 			description = ARGOSPOSDEPTH_DESCRIPTION;
-            type = 21;
+            type = (byte)Types.SDPT_POSDP2;
 
 			Parse(str);
 		}
@@ -51,7 +51,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             format = PACKET_FORMAT;
             size = PACKET_SIZE;
 			description = ARGOSPOSDEPTH_DESCRIPTION;
-            type = 21;
+            type = (byte)Types.SDPT_POSDP2;
 
 			Parse(str);
 			lat = _lat;
@@ -65,7 +65,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             format = PACKET_FORMAT;
             size = PACKET_SIZE;
 			description = ARGOSPOSDEPTH_DESCRIPTION;
-            type = 21;
+            type = (byte)Types.SDPT_POSDP2;
 
 			Parse(str);
 		}

@@ -27,7 +27,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			format = PACKET_FORMAT;
 			size = PACKET_SIZE;
 			description = ARGOSPOSMAG_DESCRIPTION;
-			type = 22;
+			type = (byte)Types.SDPT_POSMAG;
 		}
 
 		public ArgosPosMag(byte[] str)
@@ -35,7 +35,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			format = PACKET_FORMAT;
 			size = PACKET_SIZE;
 			description = ARGOSPOSMAG_DESCRIPTION;
-			type = 22;
+			type = (byte)Types.SDPT_POSMAG;
 
 			Parse(str);
 		}
@@ -48,7 +48,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			format = PACKET_FORMAT;
 			size = PACKET_SIZE;
 			description = ARGOSPOSMAG_DESCRIPTION;
-			type = 22;
+			type = (byte)Types.SDPT_POSMAG;
 
 			Parse(str);
 			lat = _lat;
@@ -62,7 +62,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			format = PACKET_FORMAT;
 			size = PACKET_SIZE;
 			description = ARGOSPOSMAG_DESCRIPTION;
-			type = 22;
+			type = (byte)Types.SDPT_POSMAG;
 
 			Parse(str);
 		}

@@ -611,7 +611,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 26;
+            type = (int)Types.SDPT_SAMDAILY;
             this.size = 19;
             this.format = samDailyFormat;
             this.description = "SeaTag SAM daily packet";
@@ -621,7 +621,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 26;
+            type = (int)Types.SDPT_SAMDAILY;
             this.size = 19;
             this.format = samDailyFormat;
             this.description = "SeaTag SAM daily packet";
@@ -636,7 +636,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         /// </summary>
         public SamDaily(string[] data)
         {
-            type = 26;
+            type = (int)Types.SDPT_SAMDAILY;
             this.format = samDailyFormat;
             this.description = "SeaTag Sam daily packet";
 
@@ -760,7 +760,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 7;
+            type = (int)Types.SDPT_HST_DEPTH;
             bins = new double[BIN_COUNT];
             this.description = "Depth histogram packet";
             this.format = HST_DEPTH_FORMAT;
@@ -770,7 +770,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 7;
+            type = (int)Types.SDPT_HST_DEPTH;
             bins = new double[BIN_COUNT];
             this.description = "Depth histogram packet";
             this.format = HST_DEPTH_FORMAT;
@@ -781,7 +781,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 7;
+            type = (int)Types.SDPT_HST_DEPTH;
             bins = new double[BIN_COUNT];
             this.description = "Depth histogram packet";
             this.format = HST_DEPTH_FORMAT;
@@ -901,7 +901,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 17;
+            type = (int)Types.SDPT_HRA_TS;
             this.description = "3-axis acceleration time series";
             this.format = _FORMAT;
 
@@ -916,7 +916,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 17;
+            type = (int)Types.SDPT_HRA_TS;
             this.description = "3-axis acceleration time series";
             this.format = _FORMAT;
 
@@ -927,7 +927,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 17;
+            type = (int)Types.SDPT_HRA_TS;
             this.description = "3-axis acceleration time series";
             this.format = _FORMAT;
 
@@ -1033,7 +1033,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         public AccelGforceTS() {
             this.CheckSumOK=false;
             this.error=false;
-            type = 18;
+            type = (int)Types.SDPT_HRA_GS;
             this.description = "Accelerometer G-Force Standard Deviation Time Series";
             this.format = _FORMAT;
 
@@ -1044,7 +1044,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         public AccelGforceTS(byte[] str) {
             this.CheckSumOK=false;
             this.error=false;
-            type = 18;
+            type = (int)Types.SDPT_HRA_GS;
             this.description = "Accelerometer G-Force Standard Deviation Time Series";
             this.format = _FORMAT;
 
@@ -1058,7 +1058,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 18;
+            type = (int)Types.SDPT_HRA_GS;
             this.description = "Accelerometer G-Force Standard Deviation Time Series";
             this.format = _FORMAT;
 
@@ -1129,7 +1129,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 19;
+            type = (int)Types.SDPT_HRA_3XMS;
             this.description = "3-axis acceleration Mean and Standard Deviation Time Series";
             this.format = _FORMAT;
             time = new DateTime();
@@ -1145,7 +1145,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 19;
+            type = (int)Types.SDPT_HRA_3XMS;
             this.description = "3-axis acceleration Mean and Standard Deviation Time Series";
             this.format = _FORMAT;
             time = new DateTime();
@@ -1163,7 +1163,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             this.CheckSumOK = false;
             this.error = false;
-            type = 19;
+            type = (int)Types.SDPT_HRA_3XMS;
             this.description = "3-axis acceleration Mean and Standard Deviation Time Series";
             this.format = _FORMAT;
             time = new DateTime();
