@@ -89,10 +89,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			status = getByte(str,i+1);
             // Day length is stored in 2-second units, so a raw 21600 gives 43200 s, which is 12 h.
             dayLength = new TimeSpan(0, 0, getuShort(str, i + 2) * 2);
-            vcap_avg = (getuShort(str, i + 4)) * (double)0.001;
+            vcap_avg = (getuShort(str, i + 4)) * 0.001;
             noonTime = start.AddSeconds(getuInt(str, i + 6));
-            avgtemp = getShort(str, i + 10) * (double)0.01;
-            vsol_avg = getuShort(str, i + 12) * (double)0.001;
+            avgtemp = getShort(str, i + 10) * 0.01;
+            vsol_avg = getuShort(str, i + 12) * 0.001;
             // Magnitude is stored in units of 10 nT; a raw 4500 gives 45000 nT.
             avgmag_amplitude = getuShort(str, i + 14)*10;
 

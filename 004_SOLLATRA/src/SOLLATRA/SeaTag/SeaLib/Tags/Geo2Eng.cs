@@ -80,10 +80,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             serialNumber = getuShort(str, i + 2);
             ArgoxTxSn = getuShort(str, i + 4);
             receptionTime = start.AddSeconds(getuInt(str, i + 6));
-            vsol_avg = getuShort(str, i + 10) * (double)0.001;
-            vcap_avg = getuShort(str, i + 12) * (double)0.001;
+            vsol_avg = getuShort(str, i + 10) * 0.001;
+            vcap_avg = getuShort(str, i + 12) * 0.001;
             // Temperature is signed, in hundredths of a degree; a raw -150 gives -1.5 deg C.
-            avgtemp = getShort(str, i + 14) * (double)0.01;
+            avgtemp = getShort(str, i + 14) * 0.01;
             // Only this last field is guarded; a truncated packet leaves the magnitude at 0 and
             // skips the checksum.
             try{

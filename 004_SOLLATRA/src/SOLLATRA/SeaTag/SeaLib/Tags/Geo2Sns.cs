@@ -67,13 +67,13 @@ Tags
 			status = getByte(str,i+1);   
 			receptionTime = start.AddSeconds(getuInt(str,i+2));
 			// Temperature is a signed 32-bit value in thousandths of a degree.
-			temp = getInt(str,i+6)*(double)0.001;
+			temp = getInt(str,i+6)*0.001;
 			// Each axis is signed, in 10 nT units.
 			magX = getShort(str,i+10)*10;
 			magY = getShort(str,i+12)*10;
 			magZ = getShort(str,i+14)*10;
 			try{
-				vSolar = getuShort(str,i+16)*(double)0.001;
+				vSolar = getuShort(str,i+16)*0.001;
 			}catch(Exception) {
 				r.Dispose();
 				return;

@@ -452,7 +452,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 // MissionEnd, as the other fields keep their last valid value.
                 if (m.MissionEndCalendar.SelectedDate != null && end_d != DateTime.MinValue)
                 {
-                    userConfig.MissionEnd = (Int64)((DateTime)(end_d)).Subtract(Packet.start).TotalSeconds;
+                    userConfig.MissionEnd = (Int64)end_d.Subtract(Packet.start).TotalSeconds;
                 }
                 // Rebuilt from scratch on every change, so a box that was cleared also clears its
                 // bit.
@@ -595,7 +595,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             // End time is only stored when a date was picked and its time parsed. Otherwise the
             // earlier MissionEnd is kept.
             if (u.MissionEndCalendar.SelectedDate != null && end_d != DateTime.MinValue)
-                userConfig.MissionEnd = (Int64)((DateTime)(end_d)).Subtract(Packet.start).TotalSeconds;
+                userConfig.MissionEnd = (Int64)end_d.Subtract(Packet.start).TotalSeconds;
             if (u.ArgosIDList.SelectedItem != null)
                 if (u.ArgosIDList.SelectedIndex == 0)
                     userConfig.Argos_ID = "0";

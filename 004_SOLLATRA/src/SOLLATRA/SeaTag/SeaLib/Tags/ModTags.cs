@@ -673,9 +673,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 vsol_avg = getuShort(str, 8) / 1000.0;
                 // The temperatures are kept as the raw signed counts. No scale is applied before
                 // they are formatted.
-                TempAvg = (Int16)getShort(str, 12);
-                TempMax = (Int16)getShort(str, 14);
-                TempMin = (Int16)getShort(str, 16);
+                TempAvg = getShort(str, 12);
+                TempMax = getShort(str, 14);
+                TempMin = getShort(str, 16);
 
                 // The raw checksum byte is kept so that it can be written out and read back
                 // alongside the computed CheckSumOK.
@@ -1082,7 +1082,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             {
                 // Each standard deviation is one unsigned byte times the scale. For example, 40
                 // counts at 0.005 gives 0.2 G.
-                stdDeviations[i] = (float)(str[i + 6] * scale);
+                stdDeviations[i] = str[i + 6] * scale;
             }
             this.CheckSumOK = checkSum(str);
         }

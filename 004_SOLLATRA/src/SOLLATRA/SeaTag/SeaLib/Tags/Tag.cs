@@ -445,7 +445,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             get
             {
-                return ((TagModel)this._Model).ToString();
+                return this._Model.ToString();
             }
             set
             {
@@ -684,7 +684,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 
             tmpLine += "Tag clock (UTC): " + Packet.start.AddSeconds(basicConfig.Clock).ToString() + "\r\n";
             tmpLine += "Tag clock offset from PC clock (in seconds): " + (int)basicConfig.ClockOffset + "\r\n";
-            tmpLine += "Tag HW version: " + (double)basicConfig.HWRev + "\r\n";
+            tmpLine += "Tag HW version: " + basicConfig.HWRev + "\r\n";
             tmpLine += "Tag SW version: ";
             // SWRev holds the version times 100. Example: 205 prints as "2.05", with the minor
             // part zero-padded.
@@ -729,9 +729,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             retStr += " ------Download Options-------\r\n";
             retStr +="Partial download supported by tag: " + _PartialDLOptions.Supported.ToString() + "\r\n";
             retStr += "Patial download enabled: " + _PartialDLOptions.Enabled.ToString() + "\r\n";
-            retStr += "Starting packet: " + (UInt32)_PartialDLOptions.Start + "\r\n";
-            retStr += "Number of packets: " + (UInt32)_PartialDLOptions.Count + "\r\n";
-            retStr += "Sampling interval: " + (UInt32)_PartialDLOptions.sampleInterval + "\r\n\r\n";
+            retStr += "Starting packet: " + _PartialDLOptions.Start + "\r\n";
+            retStr += "Number of packets: " + _PartialDLOptions.Count + "\r\n";
+            retStr += "Sampling interval: " + _PartialDLOptions.sampleInterval + "\r\n\r\n";
 
             retStr += " ------Supported Packet definitions-------\r\n";
             if (SupportedPackets.Length != 0)
