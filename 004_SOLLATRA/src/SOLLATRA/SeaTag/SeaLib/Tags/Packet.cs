@@ -131,9 +131,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 			}
 	
 		public static byte getByte(byte[] str,int i) {
-			byte tmp;
-			tmp=str[i];
-			return tmp;
+			return str[i];
 			}
 
 		public static short getShort(byte[] str,int i,bool bEdian=false) {

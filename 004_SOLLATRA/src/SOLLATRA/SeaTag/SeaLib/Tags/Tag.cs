@@ -873,8 +873,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 
                     //add it to the RawLog
                     {
-                        GardeVia.Tagging.RawLogEntry tempEnt = new GardeVia.Tagging.RawLogEntry() { PacketData = packetData[1], TagData = tagSettings };
-                        CurrentRawLog.Entries.Add(tempEnt);
+                        CurrentRawLog.Entries.Add(new GardeVia.Tagging.RawLogEntry() { PacketData = packetData[1], TagData = tagSettings });
                     }
 
                     // Should we cancel this download operation
@@ -1125,8 +1124,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                     packetStr = packetData[1].ToCharArray();
 
                     {
-                        GardeVia.Tagging.RawLogEntry tempEnt = new GardeVia.Tagging.RawLogEntry() { PacketData = packetData[1], TagData = tagSettings };
-                        CurrentRawLog.Entries.Add(tempEnt);
+                        CurrentRawLog.Entries.Add(new GardeVia.Tagging.RawLogEntry() { PacketData = packetData[1], TagData = tagSettings });
                     }
 
                     // Decode the packet data received and ad the packet to the packet list
