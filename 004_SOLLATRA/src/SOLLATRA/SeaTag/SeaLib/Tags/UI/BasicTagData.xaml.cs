@@ -60,9 +60,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 		/// <param name="opState"></param>
 		public void CheckClear(DockControl.OperationState opState)
 		{
-			// State value 0 is treated like DetectTag and Sleep: any of these clears the shown tag
+			// Disconnected is treated like DetectTag and Sleep: any of these clears the shown tag
 			// data.
-			if (opState == DockControl.OperationState.DetectTag || (int)opState == 0 || opState == DockControl.OperationState.Sleep)
+			if (opState == DockControl.OperationState.DetectTag || opState == DockControl.OperationState.Disconnected || opState == DockControl.OperationState.Sleep)
 			{
 				Clear();
 			}
