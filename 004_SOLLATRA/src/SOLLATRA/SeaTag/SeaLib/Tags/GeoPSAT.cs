@@ -266,7 +266,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 message += "# Argos ID set to \"0\"\r\n";
             }
             // The accepted range is 60 to 365 days, inclusive.
-            if (userConfig.TXDays < 60 || userConfig.TXDays > 365)
+            if (userConfig.TXDays < TX_DAYS_RMIN || userConfig.TXDays > TX_DAYS_RMAX)
             {
                 ask = true;
                 message += "# Transmit Days warning: ARGOS transmit days out of typical range. Too few days may limit data recovery unecessarily. Too many days can cause high ultimate transmit charges.\r\n";
@@ -302,13 +302,13 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 message += "# Mission set to start on: " + start.ToShortDateString() + ".\r\n";
             }
             // Accepted range is 300 to 400 inclusive, in the same units the log labels as mA.
-            if (userConfig.AVTXd < 300 || userConfig.AVTXd > 400)
+            if (userConfig.AVTXd < TX_CURRENT_RMIN || userConfig.AVTXd > TX_CURRENT_RMAX)
             {
                 ask = true;
                 message += "# Transmit current out of typical range. Currents of more than 400mA can provide better protection against adverse circumstances, but tags should be individually tested. Currents of 200-250mA can maximize number of messages or position fixes, but elevate the risk of signal loss is signal degradation occurs.\r\n";
             }
             // Any value except exactly 45 triggers the warning.
-            if (userConfig.ATXrep != 45)
+            if (userConfig.ATXrep != TX_REP_DEFAULT)
             {
                 ask = true;
                 message += "# ARGOS transmit repeat period out of normal range. Please set as assigned by Service ARGOS to your program, typically 45 sec.\r\n";
@@ -346,17 +346,17 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                 ask = true;
                 message += "# Argos ID set to \"0\"\r\n";
             }
-            if (userConfig.TXDays < 60 || userConfig.TXDays > 365)
+            if (userConfig.TXDays < TX_DAYS_RMIN || userConfig.TXDays > TX_DAYS_RMAX)
             {
                 ask = true;
                 message += "# Transmit Days warning: ARGOS transmit days out of typical range. Too few days may limit data recovery unecessarily. Too many days can cause high ultimate transmit charges.\r\n";
             }
-            if (userConfig.AVTXd < 300 || userConfig.AVTXd > 400)
+            if (userConfig.AVTXd < TX_CURRENT_RMIN || userConfig.AVTXd > TX_CURRENT_RMAX)
             {
                 ask = true;
                 message += "# Transmit current out of typical range. Currents of more than 400mA can provide better protection against adverse circumstances, but tags should be individually tested. Currents of 200-250mA can maximize number of messages or position fixes, but elevate the risk of signal loss is signal degradation occurs.\r\n";
             }
-            if (userConfig.ATXrep != 45)
+            if (userConfig.ATXrep != TX_REP_DEFAULT)
             {
                 ask = true;
                 message += "# ARGOS transmit repeat period out of normal range. Please set as assigned by Service ARGOS to your program, typically 45 sec.\r\n";

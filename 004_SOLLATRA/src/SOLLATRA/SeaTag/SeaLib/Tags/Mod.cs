@@ -629,13 +629,13 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             }
             if (userConfig.AVTXs < 3200 || userConfig.AVTXs > 3550)
             {
-                userConfig.AVTXs = 3550;
+                userConfig.AVTXs = ATXS;
             }
             // AVTXd is UInt16, so only the upper limit of 1000 can ever be exceeded. Example: 1500
             // becomes 300.
-            if (userConfig.AVTXd < 0 || userConfig.AVTXd > 1000)
+            if (userConfig.AVTXd < 0 || userConfig.AVTXd > TX_CURRENT_MAX)
             {
-                userConfig.AVTXd = 300;
+                userConfig.AVTXd = TX_CURRENT_DEFAULT;
             }
         }
 
