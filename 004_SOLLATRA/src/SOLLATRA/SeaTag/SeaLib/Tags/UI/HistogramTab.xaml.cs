@@ -131,15 +131,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 				short temp = short.Parse(depthText.Text);
 				// 1000 is shown as the default (green); 100 to 1000 is fine (light green); 10 to
 				// 99 and 1001 to 2000 are a warning (yellow); below 10 or above 2000 is red.
-				if (temp == 1000)
+				if (temp == Mod.TX_HIST_DEPTH_DEFAULT)
 				{
 					depthText.Background = Brushes.Green;
 				}
-				else if (temp > 2000 || temp < 10)
+				else if (temp > Mod.TX_HIST_DEPTH_MAX || temp < Mod.TX_HIST_DEPTH_MIN)
 				{
 					depthText.Background = Brushes.Red;
 				}
-				else if (temp <= 1000 && temp >= 100)
+				else if (temp <= Mod.TX_HIST_DEPTH_RMAX && temp >= Mod.TX_HIST_DEPTH_RMIN)
 				{
 					depthText.Background = Brushes.LightGreen;
 				}

@@ -559,20 +559,20 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             TX_SummaryCheck.IsChecked = true;
             // Each default is the value its TextChanged handler colours dark green: 365, 45 (light
             // green), 300, 10, 7 and 3.
-            TX_DaysText.Text = 365.ToString();
-            ATXREPText.Text = 45.ToString();
-            AVTXDText.Text = 300.ToString();
+            TX_DaysText.Text = Mod.TX_DAYS_DEFAULT.ToString();
+            ATXREPText.Text = Mod.TX_REP_DEFAULT.ToString();
+            AVTXDText.Text = Mod.TX_CURRENT_DEFAULT.ToString();
             TX_PosOnlyCheck.IsChecked = true;
             SSD_VerticalCheck.IsChecked = false;
             SSD_DepthCheck.IsChecked = false;
             SSD_RFCheck.IsChecked = false;
             MissionStartCalendar.SelectedDate = DateTime.Today;
             MissionEndCalendar.SelectedDate = DateTime.Today.AddMonths(2);
-            CDR_DaysText.Text = 10.ToString();
+            CDR_DaysText.Text = Mod.CDR_DAYS_DEFAULT.ToString();
             CDR_EnableCheckbox.IsChecked = true;
             CDR_DaysText.IsEnabled = true;
-            PTLoopsText.Text = 7.ToString();
-            PTDaysText.Text = 3.ToString();
+            PTLoopsText.Text = Mod.PT_LOOPS_DEFAULT.ToString();
+            PTDaysText.Text = Mod.PT_DAYS_DEFAULT.ToString();
             HraEnableCheckbox.IsChecked = false;
             HraStatsEnableCheckBox.IsEnabled = false;
             HraCompressionTextBox.IsEnabled = false;
@@ -1065,15 +1065,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // Colour bands for AVTXd: exactly 300 is dark green, 300–400 is light green,
                 // 200–1000 otherwise is yellow, and outside 200–1000 is red. Every parsed value is
                 // stored, including red ones.
-                if (val == 300)
+                if (val == Mod.TX_CURRENT_DEFAULT)
                 {
                     AVTXDText.Background = Brushes.Green;
                 }
-                else if (val > 1000 || val < 200)
+                else if (val > Mod.TX_CURRENT_MAX || val < Mod.TX_CURRENT_MIN)
                 {
                     AVTXDText.Background = Brushes.Red;
                 }
-                else if (val <= 400 && val >= 300)
+                else if (val <= Mod.TX_CURRENT_RMAX && val >= Mod.TX_CURRENT_RMIN)
                 {
                     AVTXDText.Background = Brushes.LightGreen;
                 }
@@ -1101,15 +1101,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // Priority loops: 7 is dark green, 5–10 light green, 1–100 otherwise yellow, and
                 // outside 1–100 red.
                 ushort val = ushort.Parse(PTLoopsText.Text);
-                if (val == 7)
+                if (val == Mod.PT_LOOPS_DEFAULT)
                 {
                     PTLoopsText.Background = Brushes.Green;
                 }
-                else if (val > 100 || val < 1)
+                else if (val > Mod.PT_LOOPS_MAX || val < Mod.PT_LOOPS_MIN)
                 {
                     PTLoopsText.Background = Brushes.Red;
                 }
-                else if (val <= 10 && val >= 5)
+                else if (val <= Mod.PT_LOOPS_RMAX && val >= Mod.PT_LOOPS_RMIN)
                 {
                     PTLoopsText.Background = Brushes.LightGreen;
                 }
@@ -1134,15 +1134,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // Priority days: 3 is dark green, 3–21 light green, 1–100 otherwise yellow, and
                 // outside 1–100 red.
                 ushort val = ushort.Parse(PTDaysText.Text);
-                if (val == 3)
+                if (val == Mod.PT_DAYS_DEFAULT)
                 {
                     PTDaysText.Background = Brushes.Green;
                 }
-                else if (val > 100 || val < 1)
+                else if (val > Mod.PT_DAYS_MAX || val < Mod.PT_DAYS_MIN)
                 {
                     PTDaysText.Background = Brushes.Red;
                 }
-                else if (val <= 21 && val >= 3)
+                else if (val <= Mod.PT_DAYS_RMAX && val >= Mod.PT_DAYS_RMIN)
                 {
                     PTDaysText.Background = Brushes.LightGreen;
                 }
@@ -1169,15 +1169,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // outside 1–1000 red. The 0 written when CDR is disabled shows as red but is still
                 // stored.
                 ushort val = ushort.Parse(CDR_DaysText.Text);
-                if (val == 10)
+                if (val == Mod.CDR_DAYS_DEFAULT)
                 {
                     CDR_DaysText.Background = Brushes.Green;
                 }
-                else if (val > 1000 || val < 1)
+                else if (val > Mod.CDR_DAYS_MAX || val < Mod.CDR_DAYS_MIN)
                 {
                     CDR_DaysText.Background = Brushes.Red;
                 }
-                else if (val <= 30 && val >= 3)
+                else if (val <= Mod.CDR_DAYS_RMAX && val >= Mod.CDR_DAYS_RMIN)
                 {
                     CDR_DaysText.Background = Brushes.LightGreen;
                 }
@@ -1202,15 +1202,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // Transmission days: 365 is dark green, 60–365 light green, 1–10000 otherwise
                 // yellow, and outside 1–10000 red.
                 ushort val = ushort.Parse(TX_DaysText.Text);
-                if (val == 365)
+                if (val == Mod.TX_DAYS_DEFAULT)
                 {
                     TX_DaysText.Background = Brushes.Green;
                 }
-                else if (val > 10000 || val < 1)
+                else if (val > Mod.TX_DAYS_MAX || val < Mod.TX_DAYS_MIN)
                 {
                     TX_DaysText.Background = Brushes.Red;
                 }
-                else if (val <= 365 && val >= 60)
+                else if (val <= Mod.TX_DAYS_RMAX && val >= Mod.TX_DAYS_RMIN)
                 {
                     TX_DaysText.Background = Brushes.LightGreen;
                 }
@@ -1236,15 +1236,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // 2–44 light yellow, and outside 2–120 light pink. Only unparsable text shows full
                 // red.
                 ushort val = ushort.Parse(ATXREPText.Text);
-                if (val == 45)
+                if (val == Mod.TX_REP_DEFAULT)
                 {
                     ATXREPText.Background = Brushes.LightGreen;
                 }
-                else if (val > 120 || val < 2)
+                else if (val > Mod.TX_REP_MAX || val < Mod.TX_REP_MIN)
                 {
                     ATXREPText.Background = Brushes.LightPink;
                 }
-                else if (val <= 120 && val >= 45)
+                else if (val <= Mod.TX_REP_RMAX && val >= Mod.TX_REP_RMIN)
                 {
                     ATXREPText.Background = Brushes.LightGreen;
                 }

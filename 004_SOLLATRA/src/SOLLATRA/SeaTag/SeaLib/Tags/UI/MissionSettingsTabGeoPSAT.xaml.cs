@@ -286,9 +286,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             TX_SensorCheck.IsChecked = false;
             TX_SummaryCheck.IsChecked = true;
             // These defaults match the values that the range handlers colour green.
-            TX_DaysText.Text = ((ushort)365).ToString();
-            ATXREPText.Text = ((ushort)45).ToString();
-            AVTXDText.Text = ((ushort)300).ToString();
+            TX_DaysText.Text = Mod.TX_DAYS_DEFAULT.ToString();
+            ATXREPText.Text = Mod.TX_REP_DEFAULT.ToString();
+            AVTXDText.Text = Mod.TX_CURRENT_DEFAULT.ToString();
             TX_PosOnlyCheck.IsChecked = true;
 
             SSD_VerticalCheck.IsChecked = false;
@@ -296,11 +296,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             SSD_RFCheck.IsChecked = false;
             MissionStartCalendar.SelectedDate = DateTime.Today;
             MissionEndCalendar.SelectedDate = DateTime.Today.AddMonths(2);
-            CDR_DaysText.Text = ((ushort)10).ToString();
+            CDR_DaysText.Text = Mod.CDR_DAYS_DEFAULT.ToString();
             CDR_EnableCheckbox.IsChecked = true;
             CDR_DaysText.IsEnabled = true;
-            PTLoopsText.Text = ((ushort)7).ToString();
-            PTDaysText.Text = ((ushort)3).ToString();
+            PTLoopsText.Text = Mod.PT_LOOPS_DEFAULT.ToString();
+            PTDaysText.Text = Mod.PT_DAYS_DEFAULT.ToString();
             HraEnableCheckbox.IsChecked = false;
             HraStatsEnableCheckBox.IsEnabled = false;
             HraCompressionTextBox.IsEnabled = false;
@@ -585,11 +585,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // red. Green marks the default of 300, light green marks the 300 to 400 band,
                 // yellow is anything else within 200 to 1000, and red is outside it.
                 ushort val = UInt16.Parse(AVTXDText.Text);
-                if (val == 300)
+                if (val == Mod.TX_CURRENT_DEFAULT)
                     AVTXDText.Background = Brushes.Green;
-                else if (val > 1000 || val < 200)
+                else if (val > Mod.TX_CURRENT_MAX || val < Mod.TX_CURRENT_MIN)
                     AVTXDText.Background = Brushes.Red;
-                else if (val <= 400 && val >= 300)
+                else if (val <= Mod.TX_CURRENT_RMAX && val >= Mod.TX_CURRENT_RMIN)
                     AVTXDText.Background = Brushes.LightGreen;
                 else
                     AVTXDText.Background = Brushes.Yellow;
@@ -616,11 +616,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // The default of 7 is green, 5 to 10 is light green, and anything outside 1 to 100
                 // or unparseable is red.
                 ushort val = UInt16.Parse(PTLoopsText.Text);
-                if (val == 7)
+                if (val == Mod.PT_LOOPS_DEFAULT)
                     PTLoopsText.Background = Brushes.Green;
-                else if (val > 100 || val < 1)
+                else if (val > Mod.PT_LOOPS_MAX || val < Mod.PT_LOOPS_MIN)
                     PTLoopsText.Background = Brushes.Red;
-                else if (val <= 10 && val >= 5)
+                else if (val <= Mod.PT_LOOPS_RMAX && val >= Mod.PT_LOOPS_RMIN)
                     PTLoopsText.Background = Brushes.LightGreen;
                 else
                     PTLoopsText.Background = Brushes.Yellow;
@@ -642,11 +642,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // The default of 3 is green, up to 21 is light green, and anything outside 1 to
                 // 100 is red.
                 ushort val = UInt16.Parse(PTDaysText.Text);
-                if (val == 3)
+                if (val == Mod.PT_DAYS_DEFAULT)
                     PTDaysText.Background = Brushes.Green;
-                else if (val > 100 || val < 1)
+                else if (val > Mod.PT_DAYS_MAX || val < Mod.PT_DAYS_MIN)
                     PTDaysText.Background = Brushes.Red;
-                else if (val <= 21 && val >= 3)
+                else if (val <= Mod.PT_DAYS_RMAX && val >= Mod.PT_DAYS_RMIN)
                     PTDaysText.Background = Brushes.LightGreen;
                 else
                     PTDaysText.Background = Brushes.Yellow;
@@ -668,11 +668,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // The default of 10 is green, 3 to 30 is light green, and anything outside 1 to
                 // 1000 is red. The value is stored even when it is marked red.
                 ushort val = UInt16.Parse(CDR_DaysText.Text);
-                if (val == 10)
+                if (val == Mod.CDR_DAYS_DEFAULT)
                     CDR_DaysText.Background = Brushes.Green;
-                else if (val > 1000 || val < 1)
+                else if (val > Mod.CDR_DAYS_MAX || val < Mod.CDR_DAYS_MIN)
                     CDR_DaysText.Background = Brushes.Red;
-                else if (val <= 30 && val >= 3)
+                else if (val <= Mod.CDR_DAYS_RMAX && val >= Mod.CDR_DAYS_RMIN)
                     CDR_DaysText.Background = Brushes.LightGreen;
                 else
                     CDR_DaysText.Background = Brushes.Yellow;
@@ -695,11 +695,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // The default of 365 is green, 60 to 365 is light green, and anything outside 1 to
                 // 10000 is red.
                 ushort val = UInt16.Parse(TX_DaysText.Text);
-                if (val == 365)
+                if (val == Mod.TX_DAYS_DEFAULT)
                     TX_DaysText.Background = Brushes.Green;
-                else if (val > 10000||val <1)
+                else if (val > Mod.TX_DAYS_MAX || val < Mod.TX_DAYS_MIN)
                     TX_DaysText.Background = Brushes.Red;
-                else if (val <= 365 && val >= 60)
+                else if (val <= Mod.TX_DAYS_RMAX && val >= Mod.TX_DAYS_RMIN)
                     TX_DaysText.Background = Brushes.LightGreen;
                 else
                     TX_DaysText.Background = Brushes.Yellow;
@@ -721,11 +721,11 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             {
                 // The default of 45 s is green, 45 to 120 is light green, and 2 to 44 is yellow.
                 ushort val = UInt16.Parse(ATXREPText.Text);
-                if (val == 45)
+                if (val == Mod.TX_REP_DEFAULT)
                     ATXREPText.Background = Brushes.Green;
-                else if (val > 120 || val < 2)
+                else if (val > Mod.TX_REP_MAX || val < Mod.TX_REP_MIN)
                     ATXREPText.Background = Brushes.Red;
-                else if (val <= 120 && val >= 45)
+                else if (val <= Mod.TX_REP_RMAX && val >= Mod.TX_REP_RMIN)
                     ATXREPText.Background = Brushes.LightGreen;
                 else
                     ATXREPText.Background = Brushes.Yellow;
