@@ -480,7 +480,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             output += "Argos transmit delay(s): " + tagConfig.ATXrep + "\r\n";
             // Surface detection is reported from bit 0x2 only. Other bits of SurfaceDetect are
             // ignored here.
-            output += "Transmit using RF surface detection: " + ((tagConfig.SurfaceDetect & 0x2) == 0x2) + "\r\n";
+            output += "Transmit using RF surface detection: " + ((tagConfig.SurfaceDetect & SURF_DET_RF) == SURF_DET_RF) + "\r\n";
             output += "Log usage(packets): " + basicConfig.ExpectedPacketCount + "\r\n";
             output += "Log capacity(packets): " + basicConfig.LogTotal + "\r\n";
             output += "------------------------------------------------------------------------------\r\n\r\n";

@@ -279,7 +279,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                             Mod mod = IOConnections.dockController.tag as Mod;
                             // When both bit 0 and bit 1 of HighResAccelControl are set, the day
                             // count is divided by 7.
-                            if ((mod.userConfig.HighResAccelControl & 0x01) == 1 && (mod.userConfig.HighResAccelControl & 0x02) == 2)
+                            if ((mod.userConfig.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON && (mod.userConfig.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE)
                             {
                                 packetCount /= 7;
                             }
@@ -287,7 +287,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                         case SOLLATRA.SeaTag.SeaLib.Tags.Tag.TagModel.SMOD_B:
                             packetCount = freeMem / (86400 / rate);
                             Mod mod_b = IOConnections.dockController.tag as Mod;
-                            if ((mod_b.userConfig.HighResAccelControl & 0x01) == 1 && (mod_b.userConfig.HighResAccelControl & 0x02) == 2)
+                            if ((mod_b.userConfig.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON && (mod_b.userConfig.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE)
                             {
                                 packetCount /= 7;
                             }
@@ -295,7 +295,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                     case SOLLATRA.SeaTag.SeaLib.Tags.Tag.TagModel.SMOD_C:
                         packetCount = freeMem / (86400 / rate);
                         Mod mod_c = IOConnections.dockController.tag as Mod;
-                        if ((mod_c.userConfig.HighResAccelControl & 0x01) == 1 && (mod_c.userConfig.HighResAccelControl & 0x02) == 2)
+                        if ((mod_c.userConfig.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON && (mod_c.userConfig.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE)
                         {
                             packetCount /= 7;
                         }
@@ -415,7 +415,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                         Mod mod = IOConnections.dockController.tag as Mod;
                         // Same test and divisor as UpdateMaxLogDays: bits 0 and 1 both set divide
                         // the day count by 7.
-                        if ((mod.userConfig.HighResAccelControl & 0x01) == 1 && (mod.userConfig.HighResAccelControl & 0x02) == 2)
+                        if ((mod.userConfig.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON && (mod.userConfig.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE)
                         {
                             packets /= 7;
                         }
@@ -423,7 +423,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                     case SOLLATRA.SeaTag.SeaLib.Tags.Tag.TagModel.SMOD_B:
                         packets = freeMem / (86400 / srate);
                         Mod mod_b = IOConnections.dockController.tag as Mod;
-                        if ((mod_b.userConfig.HighResAccelControl & 0x01) == 1 && (mod_b.userConfig.HighResAccelControl & 0x02) == 2)
+                        if ((mod_b.userConfig.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON && (mod_b.userConfig.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE)
                         {
                             packets /= 7;
                         }
@@ -431,7 +431,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                     case SOLLATRA.SeaTag.SeaLib.Tags.Tag.TagModel.SMOD_C:
                         packets = freeMem / (86400 / srate);
                         Mod mod_c = IOConnections.dockController.tag as Mod;
-                        if ((mod_c.userConfig.HighResAccelControl & 0x01) == 1 && (mod_c.userConfig.HighResAccelControl & 0x02) == 2)
+                        if ((mod_c.userConfig.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON && (mod_c.userConfig.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE)
                         {
                             packets /= 7;
                         }

@@ -230,16 +230,16 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 
                 // SurfaceDetect bit flags: 0x01 is vertical orientation, 0x02 is RF and 0x04 is
                 // depth. For example, 0x05 ticks vertical and depth.
-                SSD_VerticalCheck.IsChecked = (tagConfig.SurfaceDetect & 0x01) == 0x01;
-                SSD_RFCheck.IsChecked = (tagConfig.SurfaceDetect & 0x02) == 0x02;
-                SSD_DepthCheck.IsChecked = (tagConfig.SurfaceDetect & 0x04) == 0x04;
+                SSD_VerticalCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_VERT) == Mod.SURF_DET_VERT;
+                SSD_RFCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_RF) == Mod.SURF_DET_RF;
+                SSD_DepthCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_DEPTH) == Mod.SURF_DET_DEPTH;
                 AVTXDText.Text = tagConfig.AVTXd.ToString();
 
 
                 // HighResAccelControl bit 0 enables high-resolution acceleration and bit 1 stores
                 // raw data. For example, a value of 3 ticks both boxes.
-                HraEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & 1) == 1;
-                HraStoreEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & 2) == 2;
+                HraEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON;
+                HraStoreEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE;
                 HraCompressionTextBox.Text = (tagConfig.HighResAccelCompression).ToString();
                 HraStatsEnableCheckBox.IsChecked = tagConfig.TXMode.TxHraGstat;
                 // The dependent HRA controls stay disabled while HRA itself is off, matching
@@ -429,16 +429,16 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // The two real-time mode radios are always set as opposites from the single
                 // TXPosOnly flag.
                 TX_SameAsArchival.IsChecked = !tagConfig.TXMode.TXPosOnly;
-                SSD_VerticalCheck.IsChecked = (tagConfig.SurfaceDetect & 0x01) == 0x01;
-                SSD_RFCheck.IsChecked = (tagConfig.SurfaceDetect & 0x02) == 0x02;
-                SSD_DepthCheck.IsChecked = (tagConfig.SurfaceDetect & 0x04) == 0x04;
+                SSD_VerticalCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_VERT) == Mod.SURF_DET_VERT;
+                SSD_RFCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_RF) == Mod.SURF_DET_RF;
+                SSD_DepthCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_DEPTH) == Mod.SURF_DET_DEPTH;
                 AVTXDText.Text = tagConfig.AVTXd.ToString();
                 PTLoopsText.Text = tagConfig.PT_Loops.ToString();
                 PTDaysText.Text = tagConfig.PT_Days.ToString();
 
 
-                HraEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & 1) == 1;
-                HraStoreEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & 2) == 2;
+                HraEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON;
+                HraStoreEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE;
                 HraCompressionTextBox.Text = (tagConfig.HighResAccelCompression).ToString();
                 HraStatsEnableCheckBox.IsChecked = tagConfig.TXMode.TxHraGstat;
                 if (HraEnableCheckbox.IsChecked.Value == false)
@@ -1287,7 +1287,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 HraStoreEnableCheckbox.IsEnabled = true;
                 HraStatsEnableCheckBox.IsEnabled = true;
                 HraCompressionTextBox.IsEnabled = true;
-                tag.userConfig.HighResAccelControl |= 0x01;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_ON;
             }
             else
             {
@@ -1298,10 +1298,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 HraCompressionTextBox.IsEnabled = false;
                 // Setting then toggling a bit always clears it, whatever its previous state. Bits
                 // 0 and 1 are cleared here, so raw storage is switched off together with HRA.
-                tag.userConfig.HighResAccelControl |= 0x01;
-                tag.userConfig.HighResAccelControl ^= 0x01;
-                tag.userConfig.HighResAccelControl |= 0x02;
-                tag.userConfig.HighResAccelControl ^= 0x02;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_ON;
+                tag.userConfig.HighResAccelControl ^= Mod.HRA_ON;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_STORE;
+                tag.userConfig.HighResAccelControl ^= Mod.HRA_STORE;
                 // HRA statistics cannot stay on without HRA. As in HraStatsEnableCheckBox_Click,
                 // TxMode is re-encoded after the flag change.
                 tag.userConfig.TXMode.TxHraGstat = false;
@@ -1313,12 +1313,12 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
         {
             if ((sender as CheckBox).IsChecked.Value)
             {
-                tag.userConfig.HighResAccelControl |= 0x02;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_STORE;
             }
             else
             {
-                tag.userConfig.HighResAccelControl |= 0x02;
-                tag.userConfig.HighResAccelControl ^= 0x02;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_STORE;
+                tag.userConfig.HighResAccelControl ^= Mod.HRA_STORE;
             }
         }
 

@@ -203,17 +203,17 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 TX_SameAsArchival.IsChecked = !config.TXMode.TXPosOnly;
 
 
-                SSD_VerticalCheck.IsChecked = ((config.SurfaceDetect & 0x01) == 0x01);
-                SSD_RFCheck.IsChecked = ((config.SurfaceDetect & 0x02) == 0x02);
-                SSD_DepthCheck.IsChecked = ((config.SurfaceDetect & 0x04) == 0x04);
+                SSD_VerticalCheck.IsChecked = ((config.SurfaceDetect & Mod.SURF_DET_VERT) == Mod.SURF_DET_VERT);
+                SSD_RFCheck.IsChecked = ((config.SurfaceDetect & Mod.SURF_DET_RF) == Mod.SURF_DET_RF);
+                SSD_DepthCheck.IsChecked = ((config.SurfaceDetect & Mod.SURF_DET_DEPTH) == Mod.SURF_DET_DEPTH);
                 
                 AVTXDText.Text = config.AVTXd.ToString();
                 PTLoopsText.Text = config.PT_Loops.ToString();
                 PTDaysText.Text = config.PT_Days.ToString();
 
 
-                HraEnableCheckbox.IsChecked = ((config.HighResAccelControl & 0x01) == 0x01);
-                HraStoreEnableCheckbox.IsChecked = ((config.HighResAccelControl & 0x02) == 0x02);
+                HraEnableCheckbox.IsChecked = ((config.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON);
+                HraStoreEnableCheckbox.IsChecked = ((config.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE);
                 HraCompressionTextBox.Text = config.HighResAccelCompression.ToString();
                 HraStatsEnableCheckBox.IsChecked = config.TXMode.TxHraGstat;
 
@@ -766,7 +766,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 HraStoreEnableCheckbox.IsEnabled = true;
                 HraStatsEnableCheckBox.IsEnabled = true;
                 HraCompressionTextBox.IsEnabled = true;
-                tag.userConfig.HighResAccelControl |= 0x01;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_ON;
             }
             else
             {
@@ -776,10 +776,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 HraStatsEnableCheckBox.IsChecked = false;
                 HraCompressionTextBox.IsEnabled = false;
                 // OR and then XOR always clears the bit, whatever its earlier state.
-                tag.userConfig.HighResAccelControl |= 0x01;
-                tag.userConfig.HighResAccelControl ^= 0x01;
-                tag.userConfig.HighResAccelControl |= 0x02;
-                tag.userConfig.HighResAccelControl ^= 0x02;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_ON;
+                tag.userConfig.HighResAccelControl ^= Mod.HRA_ON;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_STORE;
+                tag.userConfig.HighResAccelControl ^= Mod.HRA_STORE;
                 // Turning the acceleration feature off also drops its statistics packet, so the
                 // load estimate stops counting it; the byte form is rebuilt to match.
                 tag.userConfig.TXMode.TxHraGstat = false;
@@ -792,12 +792,12 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             CheckBox check = sender as CheckBox;
             if (check.IsChecked.Value)
             {
-                tag.userConfig.HighResAccelControl |= 0x02;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_STORE;
             }
             else
             {
-                tag.userConfig.HighResAccelControl |= 0x02;
-                tag.userConfig.HighResAccelControl ^= (0x02);
+                tag.userConfig.HighResAccelControl |= Mod.HRA_STORE;
+                tag.userConfig.HighResAccelControl ^= (Mod.HRA_STORE);
             }
         }
 
