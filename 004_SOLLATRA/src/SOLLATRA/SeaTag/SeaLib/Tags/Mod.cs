@@ -416,7 +416,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             if (m.ShelfMissionRadio.IsChecked.Value == true)  //STOP MISSION (ON THE SHELF)
             {
                 // 0x21 is TX_ARCHIVAL | TX_ARCHIVAL_ACQ. A MissionStart of 0 is what saveConfig
-                // reports as "On the Shelf". Line 429 recomputes TxMode from TXMode afterwards.
+                // reports as "On the Shelf". TxMode is recomputed from TXMode at the end.
                 userConfig.TxMode = 0x21;
                 userConfig.MissionStart = 0;
             }
