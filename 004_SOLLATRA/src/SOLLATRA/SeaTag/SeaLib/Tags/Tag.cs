@@ -1214,17 +1214,17 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             Docks.DockControl dock = Docks.IOConnections.dockController;
             int result = -1;
-            DateTime disconnectStartTime;
+            DateTime eraseStartTime;
             String[] data = new String[3];
             char[] sep = new char[]{','};
 
             dock.CmdOut_handshake(dock.tag, dock.protocol.cmd_AD(dock.tag.ID.ToString(), Docks.Protocol.DataField.E), 1, 3000);
 
             //Wait for the erase to complete
-            disconnectStartTime = DateTime.Now;
+            eraseStartTime = DateTime.Now;
             // Polls in 500 ms steps for OK or NO, up to ERASE_TIME_SECONDS (100 s); each iteration
             // can wait up to one second.
-            while (((DateTime.Now - disconnectStartTime).TotalSeconds < Tag.ERASE_TIME_SECONDS) && !(dock.WaitCmd(Docks.Protocol.Command.OK, 500) || dock.WaitCmd(Docks.Protocol.Command.NO, 500)))
+            while (((DateTime.Now - eraseStartTime).TotalSeconds < Tag.ERASE_TIME_SECONDS) && !(dock.WaitCmd(Docks.Protocol.Command.OK, 500) || dock.WaitCmd(Docks.Protocol.Command.NO, 500)))
             { ; }
 
             try
