@@ -498,7 +498,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             int remaining = -1;
             dock.CmdOut_handshake(dock.tag, dock.protocol.cmd_AD(dock.tag.ID.ToString(), DataField.E), 1, 3000);
             DateTime start = System.DateTime.Now;
-            while (!dock.WaitCmd(Command.OK, 500) && ! dock.WaitCmd(Command.NO, 500) && ((DateTime.Now - start).TotalSeconds < 100));   //wait for tag to acknowledge erase, give up after 100 sec
+            while (!dock.WaitCmd(Command.OK, 500) && ! dock.WaitCmd(Command.NO, 500) && ((DateTime.Now - start).TotalSeconds < ERASE_TIME_SECONDS));   //wait for tag to acknowledge erase, give up after 100 sec
             try
             {
                 // Clears stale input so the next RT reply belongs to this LOGSIZE request.
