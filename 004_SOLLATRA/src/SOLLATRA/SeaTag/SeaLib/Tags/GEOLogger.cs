@@ -216,7 +216,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             basicConfig.Clock = 0L;
             basicConfig.ClockOffset = 0;
             // ID defaults to 1 and is written into IDFactorySet for both configs.
-            ID = 1;
+            ID = Default_ID;
 
             // Set default user configuration
             basicConfig.IDFactorySet = basicConfigUser.IDFactorySet = ID.ToString();

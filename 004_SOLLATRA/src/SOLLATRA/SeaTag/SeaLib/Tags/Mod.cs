@@ -239,7 +239,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             basicConfig.ExpectedPacketCount = 0;
             basicConfig.Clock = 0;
             basicConfig.ClockOffset = 0;
-            ID = 1;
+            ID = Default_ID;
             basicConfig.IDFactorySet = basicConfigUser.IDFactorySet = ID.ToString();
             basicConfig.UID = basicConfigUser.UID = 0;
             basicConfig.Srate = basicConfigUser.Srate = 0;

@@ -430,7 +430,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             // Basic Configuration definition
             this.basicConfig.Clock = 0;
             this.basicConfig.ClockOffset = 0;
-            this.ID = 1;
+            this.ID = Default_ID;
             //turbo mode is disabled by default.
             this.Turbo.Supported = false;
             this.Turbo.Enabled = false;
