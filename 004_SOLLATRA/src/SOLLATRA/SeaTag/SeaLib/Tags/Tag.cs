@@ -430,7 +430,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             // Basic Configuration definition
             this.basicConfig.Clock = 0;
             this.basicConfig.ClockOffset = 0;
-            this.ID = 1;
+            this.ID = Default_ID;
             //turbo mode is disabled by default.
             this.Turbo.Supported = false;
             this.Turbo.Enabled = false;
@@ -445,7 +445,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             get
             {
-                return ((TagModel)this._Model).ToString();
+                return this._Model.ToString();
             }
             set
             {
@@ -684,7 +684,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 
             tmpLine += "Tag clock (UTC): " + Packet.start.AddSeconds(basicConfig.Clock).ToString() + "\r\n";
             tmpLine += "Tag clock offset from PC clock (in seconds): " + (int)basicConfig.ClockOffset + "\r\n";
-            tmpLine += "Tag HW version: " + (double)basicConfig.HWRev + "\r\n";
+            tmpLine += "Tag HW version: " + basicConfig.HWRev + "\r\n";
             tmpLine += "Tag SW version: ";
             // SWRev holds the version times 100. Example: 205 prints as "2.05", with the minor
             // part zero-padded.
@@ -729,9 +729,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
             retStr += " ------Download Options-------\r\n";
             retStr +="Partial download supported by tag: " + _PartialDLOptions.Supported.ToString() + "\r\n";
             retStr += "Patial download enabled: " + _PartialDLOptions.Enabled.ToString() + "\r\n";
-            retStr += "Starting packet: " + (UInt32)_PartialDLOptions.Start + "\r\n";
-            retStr += "Number of packets: " + (UInt32)_PartialDLOptions.Count + "\r\n";
-            retStr += "Sampling interval: " + (UInt32)_PartialDLOptions.sampleInterval + "\r\n\r\n";
+            retStr += "Starting packet: " + _PartialDLOptions.Start + "\r\n";
+            retStr += "Number of packets: " + _PartialDLOptions.Count + "\r\n";
+            retStr += "Sampling interval: " + _PartialDLOptions.sampleInterval + "\r\n\r\n";
 
             retStr += " ------Supported Packet definitions-------\r\n";
             if (SupportedPackets.Length != 0)
@@ -873,8 +873,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
 
                     //add it to the RawLog
                     {
-                        GardeVia.Tagging.RawLogEntry tempEnt = new GardeVia.Tagging.RawLogEntry() { PacketData = packetData[1], TagData = tagSettings };
-                        CurrentRawLog.Entries.Add(tempEnt);
+                        CurrentRawLog.Entries.Add(new GardeVia.Tagging.RawLogEntry() { PacketData = packetData[1], TagData = tagSettings });
                     }
 
                     // Should we cancel this download operation
@@ -1125,8 +1124,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
                     packetStr = packetData[1].ToCharArray();
 
                     {
-                        GardeVia.Tagging.RawLogEntry tempEnt = new GardeVia.Tagging.RawLogEntry() { PacketData = packetData[1], TagData = tagSettings };
-                        CurrentRawLog.Entries.Add(tempEnt);
+                        CurrentRawLog.Entries.Add(new GardeVia.Tagging.RawLogEntry() { PacketData = packetData[1], TagData = tagSettings });
                     }
 
                     // Decode the packet data received and ad the packet to the packet list
@@ -1216,17 +1214,17 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags
         {
             Docks.DockControl dock = Docks.IOConnections.dockController;
             int result = -1;
-            DateTime disconnectStartTime;
+            DateTime eraseStartTime;
             String[] data = new String[3];
             char[] sep = new char[]{','};
 
             dock.CmdOut_handshake(dock.tag, dock.protocol.cmd_AD(dock.tag.ID.ToString(), Docks.Protocol.DataField.E), 1, 3000);
 
             //Wait for the erase to complete
-            disconnectStartTime = DateTime.Now;
+            eraseStartTime = DateTime.Now;
             // Polls in 500 ms steps for OK or NO, up to ERASE_TIME_SECONDS (100 s); each iteration
             // can wait up to one second.
-            while (((DateTime.Now - disconnectStartTime).TotalSeconds < Tag.ERASE_TIME_SECONDS) && !(dock.WaitCmd(Docks.Protocol.Command.OK, 500) || dock.WaitCmd(Docks.Protocol.Command.NO, 500)))
+            while (((DateTime.Now - eraseStartTime).TotalSeconds < Tag.ERASE_TIME_SECONDS) && !(dock.WaitCmd(Docks.Protocol.Command.OK, 500) || dock.WaitCmd(Docks.Protocol.Command.NO, 500)))
             { ; }
 
             try

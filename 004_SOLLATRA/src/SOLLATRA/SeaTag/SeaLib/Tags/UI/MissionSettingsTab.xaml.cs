@@ -230,16 +230,16 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
 
                 // SurfaceDetect bit flags: 0x01 is vertical orientation, 0x02 is RF and 0x04 is
                 // depth. For example, 0x05 ticks vertical and depth.
-                SSD_VerticalCheck.IsChecked = (tagConfig.SurfaceDetect & 0x01) == 0x01;
-                SSD_RFCheck.IsChecked = (tagConfig.SurfaceDetect & 0x02) == 0x02;
-                SSD_DepthCheck.IsChecked = (tagConfig.SurfaceDetect & 0x04) == 0x04;
+                SSD_VerticalCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_VERT) == Mod.SURF_DET_VERT;
+                SSD_RFCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_RF) == Mod.SURF_DET_RF;
+                SSD_DepthCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_DEPTH) == Mod.SURF_DET_DEPTH;
                 AVTXDText.Text = tagConfig.AVTXd.ToString();
 
 
                 // HighResAccelControl bit 0 enables high-resolution acceleration and bit 1 stores
                 // raw data. For example, a value of 3 ticks both boxes.
-                HraEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & 1) == 1;
-                HraStoreEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & 2) == 2;
+                HraEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON;
+                HraStoreEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE;
                 HraCompressionTextBox.Text = (tagConfig.HighResAccelCompression).ToString();
                 HraStatsEnableCheckBox.IsChecked = tagConfig.TXMode.TxHraGstat;
                 // The dependent HRA controls stay disabled while HRA itself is off, matching
@@ -429,16 +429,16 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // The two real-time mode radios are always set as opposites from the single
                 // TXPosOnly flag.
                 TX_SameAsArchival.IsChecked = !tagConfig.TXMode.TXPosOnly;
-                SSD_VerticalCheck.IsChecked = (tagConfig.SurfaceDetect & 0x01) == 0x01;
-                SSD_RFCheck.IsChecked = (tagConfig.SurfaceDetect & 0x02) == 0x02;
-                SSD_DepthCheck.IsChecked = (tagConfig.SurfaceDetect & 0x04) == 0x04;
+                SSD_VerticalCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_VERT) == Mod.SURF_DET_VERT;
+                SSD_RFCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_RF) == Mod.SURF_DET_RF;
+                SSD_DepthCheck.IsChecked = (tagConfig.SurfaceDetect & Mod.SURF_DET_DEPTH) == Mod.SURF_DET_DEPTH;
                 AVTXDText.Text = tagConfig.AVTXd.ToString();
                 PTLoopsText.Text = tagConfig.PT_Loops.ToString();
                 PTDaysText.Text = tagConfig.PT_Days.ToString();
 
 
-                HraEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & 1) == 1;
-                HraStoreEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & 2) == 2;
+                HraEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & Mod.HRA_ON) == Mod.HRA_ON;
+                HraStoreEnableCheckbox.IsChecked = (tagConfig.HighResAccelControl & Mod.HRA_STORE) == Mod.HRA_STORE;
                 HraCompressionTextBox.Text = (tagConfig.HighResAccelCompression).ToString();
                 HraStatsEnableCheckBox.IsChecked = tagConfig.TXMode.TxHraGstat;
                 if (HraEnableCheckbox.IsChecked.Value == false)
@@ -559,20 +559,20 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             TX_SummaryCheck.IsChecked = true;
             // Each default is the value its TextChanged handler colours dark green: 365, 45 (light
             // green), 300, 10, 7 and 3.
-            TX_DaysText.Text = 365.ToString();
-            ATXREPText.Text = 45.ToString();
-            AVTXDText.Text = 300.ToString();
+            TX_DaysText.Text = Mod.TX_DAYS_DEFAULT.ToString();
+            ATXREPText.Text = Mod.TX_REP_DEFAULT.ToString();
+            AVTXDText.Text = Mod.TX_CURRENT_DEFAULT.ToString();
             TX_PosOnlyCheck.IsChecked = true;
             SSD_VerticalCheck.IsChecked = false;
             SSD_DepthCheck.IsChecked = false;
             SSD_RFCheck.IsChecked = false;
             MissionStartCalendar.SelectedDate = DateTime.Today;
             MissionEndCalendar.SelectedDate = DateTime.Today.AddMonths(2);
-            CDR_DaysText.Text = 10.ToString();
+            CDR_DaysText.Text = Mod.CDR_DAYS_DEFAULT.ToString();
             CDR_EnableCheckbox.IsChecked = true;
             CDR_DaysText.IsEnabled = true;
-            PTLoopsText.Text = 7.ToString();
-            PTDaysText.Text = 3.ToString();
+            PTLoopsText.Text = Mod.PT_LOOPS_DEFAULT.ToString();
+            PTDaysText.Text = Mod.PT_DAYS_DEFAULT.ToString();
             HraEnableCheckbox.IsChecked = false;
             HraStatsEnableCheckBox.IsEnabled = false;
             HraCompressionTextBox.IsEnabled = false;
@@ -649,23 +649,23 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
             {
                 double ptotalCount = 0;
                 double pPriorityCount = 0;
-                double PriorityCount = 0;
-                // PriorityCount actually holds the HRA measurement period in seconds, read from
+                double period = 0;
+                // period holds the HRA measurement period in seconds, read from
                 // the label. If the label cannot be parsed it stays 0, and the HRA term is
                 // skipped.
-                double.TryParse(HraMeasurementRateText.Content as string, out PriorityCount);
+                double.TryParse(HraMeasurementRateText.Content as string, out period);
 
 
 
                 // check to see if HRA statistics are on, if so it will be equal to the block size
                 if (tag.userConfig.TXMode.TxHraGstat)
                 {
-                    if (PriorityCount > 0)
+                    if (period > 0)
                     {
                         // One HRA statistics message per period × compression × 24 seconds. For
                         // example, 0.64 × 100 × 24 = 1536 s, which gives 86400 / 1536 = 56.25
                         // messages a day.
-                        ptotalCount += (86400D / (PriorityCount * tag.userConfig.HighResAccelCompression * 24));
+                        ptotalCount += (86400D / (period * tag.userConfig.HighResAccelCompression * 24));
                     }
 
                 }
@@ -701,9 +701,9 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // counts toward the total only.
                 if (tag.userConfig.TXMode.TxHraGstat)
                 {
-                    if (PriorityCount > 0)
+                    if (period > 0)
                     {
-                        pPriorityCount += (86400D / (PriorityCount * tag.userConfig.HighResAccelCompression * 24));
+                        pPriorityCount += (86400D / (period * tag.userConfig.HighResAccelCompression * 24));
                     }
 
                 }
@@ -1065,15 +1065,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // Colour bands for AVTXd: exactly 300 is dark green, 300–400 is light green,
                 // 200–1000 otherwise is yellow, and outside 200–1000 is red. Every parsed value is
                 // stored, including red ones.
-                if (val == 300)
+                if (val == Mod.TX_CURRENT_DEFAULT)
                 {
                     AVTXDText.Background = Brushes.Green;
                 }
-                else if (val > 1000 || val < 200)
+                else if (val > Mod.TX_CURRENT_MAX || val < Mod.TX_CURRENT_MIN)
                 {
                     AVTXDText.Background = Brushes.Red;
                 }
-                else if (val <= 400 && val >= 300)
+                else if (val <= Mod.TX_CURRENT_RMAX && val >= Mod.TX_CURRENT_RMIN)
                 {
                     AVTXDText.Background = Brushes.LightGreen;
                 }
@@ -1101,15 +1101,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // Priority loops: 7 is dark green, 5–10 light green, 1–100 otherwise yellow, and
                 // outside 1–100 red.
                 ushort val = ushort.Parse(PTLoopsText.Text);
-                if (val == 7)
+                if (val == Mod.PT_LOOPS_DEFAULT)
                 {
                     PTLoopsText.Background = Brushes.Green;
                 }
-                else if (val > 100 || val < 1)
+                else if (val > Mod.PT_LOOPS_MAX || val < Mod.PT_LOOPS_MIN)
                 {
                     PTLoopsText.Background = Brushes.Red;
                 }
-                else if (val <= 10 && val >= 5)
+                else if (val <= Mod.PT_LOOPS_RMAX && val >= Mod.PT_LOOPS_RMIN)
                 {
                     PTLoopsText.Background = Brushes.LightGreen;
                 }
@@ -1134,15 +1134,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // Priority days: 3 is dark green, 3–21 light green, 1–100 otherwise yellow, and
                 // outside 1–100 red.
                 ushort val = ushort.Parse(PTDaysText.Text);
-                if (val == 3)
+                if (val == Mod.PT_DAYS_DEFAULT)
                 {
                     PTDaysText.Background = Brushes.Green;
                 }
-                else if (val > 100 || val < 1)
+                else if (val > Mod.PT_DAYS_MAX || val < Mod.PT_DAYS_MIN)
                 {
                     PTDaysText.Background = Brushes.Red;
                 }
-                else if (val <= 21 && val >= 3)
+                else if (val <= Mod.PT_DAYS_RMAX && val >= Mod.PT_DAYS_RMIN)
                 {
                     PTDaysText.Background = Brushes.LightGreen;
                 }
@@ -1169,15 +1169,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // outside 1–1000 red. The 0 written when CDR is disabled shows as red but is still
                 // stored.
                 ushort val = ushort.Parse(CDR_DaysText.Text);
-                if (val == 10)
+                if (val == Mod.CDR_DAYS_DEFAULT)
                 {
                     CDR_DaysText.Background = Brushes.Green;
                 }
-                else if (val > 1000 || val < 1)
+                else if (val > Mod.CDR_DAYS_MAX || val < Mod.CDR_DAYS_MIN)
                 {
                     CDR_DaysText.Background = Brushes.Red;
                 }
-                else if (val <= 30 && val >= 3)
+                else if (val <= Mod.CDR_DAYS_RMAX && val >= Mod.CDR_DAYS_RMIN)
                 {
                     CDR_DaysText.Background = Brushes.LightGreen;
                 }
@@ -1202,15 +1202,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // Transmission days: 365 is dark green, 60–365 light green, 1–10000 otherwise
                 // yellow, and outside 1–10000 red.
                 ushort val = ushort.Parse(TX_DaysText.Text);
-                if (val == 365)
+                if (val == Mod.TX_DAYS_DEFAULT)
                 {
                     TX_DaysText.Background = Brushes.Green;
                 }
-                else if (val > 10000 || val < 1)
+                else if (val > Mod.TX_DAYS_MAX || val < Mod.TX_DAYS_MIN)
                 {
                     TX_DaysText.Background = Brushes.Red;
                 }
-                else if (val <= 365 && val >= 60)
+                else if (val <= Mod.TX_DAYS_RMAX && val >= Mod.TX_DAYS_RMIN)
                 {
                     TX_DaysText.Background = Brushes.LightGreen;
                 }
@@ -1236,15 +1236,15 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 // 2–44 light yellow, and outside 2–120 light pink. Only unparsable text shows full
                 // red.
                 ushort val = ushort.Parse(ATXREPText.Text);
-                if (val == 45)
+                if (val == Mod.TX_REP_DEFAULT)
                 {
                     ATXREPText.Background = Brushes.LightGreen;
                 }
-                else if (val > 120 || val < 2)
+                else if (val > Mod.TX_REP_MAX || val < Mod.TX_REP_MIN)
                 {
                     ATXREPText.Background = Brushes.LightPink;
                 }
-                else if (val <= 120 && val >= 45)
+                else if (val <= Mod.TX_REP_RMAX && val >= Mod.TX_REP_RMIN)
                 {
                     ATXREPText.Background = Brushes.LightGreen;
                 }
@@ -1287,7 +1287,7 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 HraStoreEnableCheckbox.IsEnabled = true;
                 HraStatsEnableCheckBox.IsEnabled = true;
                 HraCompressionTextBox.IsEnabled = true;
-                tag.userConfig.HighResAccelControl |= 0x01;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_ON;
             }
             else
             {
@@ -1298,10 +1298,10 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
                 HraCompressionTextBox.IsEnabled = false;
                 // Setting then toggling a bit always clears it, whatever its previous state. Bits
                 // 0 and 1 are cleared here, so raw storage is switched off together with HRA.
-                tag.userConfig.HighResAccelControl |= 0x01;
-                tag.userConfig.HighResAccelControl ^= 0x01;
-                tag.userConfig.HighResAccelControl |= 0x02;
-                tag.userConfig.HighResAccelControl ^= 0x02;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_ON;
+                tag.userConfig.HighResAccelControl ^= Mod.HRA_ON;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_STORE;
+                tag.userConfig.HighResAccelControl ^= Mod.HRA_STORE;
                 // HRA statistics cannot stay on without HRA. As in HraStatsEnableCheckBox_Click,
                 // TxMode is re-encoded after the flag change.
                 tag.userConfig.TXMode.TxHraGstat = false;
@@ -1313,12 +1313,12 @@ namespace SOLLATRA.SeaTag.SeaLib.Tags.UI
         {
             if ((sender as CheckBox).IsChecked.Value)
             {
-                tag.userConfig.HighResAccelControl |= 0x02;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_STORE;
             }
             else
             {
-                tag.userConfig.HighResAccelControl |= 0x02;
-                tag.userConfig.HighResAccelControl ^= 0x02;
+                tag.userConfig.HighResAccelControl |= Mod.HRA_STORE;
+                tag.userConfig.HighResAccelControl ^= Mod.HRA_STORE;
             }
         }
 
